@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class ColliderSizeComponent : MonoBehaviour
+{
+    /// <summary>
+    /// Grows whichever 2D colliders exist by SpriteScale cast to int, e.g. a scale of 2 doubles the
+    /// radius and size.
+    /// </summary>
+    private void Awake()
+    {
+        var circleCollider = gameObject.GetComponent<CircleCollider2D>();
+
+        if (circleCollider != null)
+        {
+            circleCollider.radius *= (int)Main.Instance.SpriteScale;
+        }
+
+        var boxCollider = gameObject.GetComponent<BoxCollider2D>();
+
+        if (boxCollider != null)
+        {
+            boxCollider.size *= (int)Main.Instance.SpriteScale;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class DestroyOnCollideComponent : MonoBehaviour
+{
+    private void Start()
+    {
+        CollisionComponent component = gameObject.GetComponent<CollisionComponent>();
+        component.OnCollisionEnter += OnCollision;
+        
+    }
+
+    private void Disable()
+    {
+        CollisionComponent component = gameObject.GetComponent<CollisionComponent>();
+        component.OnCollisionEnter -= OnCollision;
+        
+    }
+
+    /// <summary>
+    /// Any contact at all destroys this object, whatever the other object is.
+    /// </summary>
+    private void OnCollision(GameObject collider)
+    {
+        Object.Destroy(gameObject);
+        
+    }
+}
