@@ -169,7 +169,7 @@ public class ContinuePopup : MonoBehaviour, FSingleTouchableInterface, FCaptured
 			
 			switch (tr)
 			{
-				case IAP.eTransactionResult.TR_SUCCESS :
+				case IAP.eTransactionResult.Succeeded :
 				
 					// Health is set directly to 5, not added, so any lives left over before dying
 					// are replaced.

@@ -1,11 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class FAnimatedSprite
+public class FAnimatedSprite : FSprite
 {
 	public Dictionary<string,FAnimation> animations = new Dictionary<string, FAnimation>();
 
-
+	public FAnimatedSprite(string elementName) : base(elementName) {}
 }
 //-------------------------------------------------------------
 // FFrame

@@ -302,7 +302,7 @@ public class MainMenuPage : PageComponent {
 		});
 		GoogleAnalytics.LogEvent("TryUnlock","submarine",subtype.ToString());
 		IAP.Instance.Buy(Main.Instance.iapprefix+subtype.ToString().ToLower(),delegate(IAP.eTransactionResult tr) {
-			if(tr == IAP.eTransactionResult.TransactionSuccessful)
+			if(tr == IAP.eTransactionResult.Succeeded)
 			{
 				// Any purchase also removes ads, both for this session and in the saved profile.
 				Data.interstitialads = false;
@@ -351,7 +351,7 @@ public class MainMenuPage : PageComponent {
 		FlurryAgent.Instance.logEvent("TryUnlockAll");
 		GoogleAnalytics.LogEvent("TryUnlock",string.Empty,string.Empty);
 		IAP.Instance.Buy(Main.Instance.iapprefix+"unlockallsubs",delegate(IAP.eTransactionResult tr) {
-			if(tr == IAP.eTransactionResult.TransactionSuccessful)
+			if(tr == IAP.eTransactionResult.Succeeded)
 			{
 				Data.interstitialads = false;
 				

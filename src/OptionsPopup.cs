@@ -148,6 +148,7 @@ public class OptionsPopup:PageComponent
 		// Empty label; the language icon added at the end of Awake stands in for the text.
 		GameObject btnlanguages = EntityFactory.CreateButtonGameObject(options, new Vector2(-Futile.screen.halfWidth/3f,-125f*Main.Instance.SpriteScale), OnBtnLanguages, "","slicebtndarkgrey.png","slicebtndarkgrey.png","LuckiestGuy",Color.white,Color.white,24,true,250f,100f);
 		GameObject btnrestorepurchases = EntityFactory.CreateButtonGameObject(options, new Vector2(-Futile.screen.halfWidth/3f,0f), OnBtnRestorePurchases, Language.Get("Restore Purchases"),"slicebtndarkgrey.png","slicebtndarkgrey.png","LuckiestGuy",Color.white,Color.white,24,true,250f,100f);
+		EntityFactory.CreateButtonGameObject(options, new Vector2(Futile.screen.halfWidth*2f/3f,225f*Main.Instance.SpriteScale), OnBtnCredits, Language.Get("Credits"),"slicebtndarkgrey.png","slicebtndarkgrey.png","LuckiestGuy",Color.white,Color.white,24,true,250f,100f);
 
 		string musiccredit = "Music<br/><br/>\"Run Amok\" Kevin MacLeod (incompetech.com)<br/><br/>Licensed under Creative Commons: By Attribution 3.0<br/>http://creativecommons.org/licenses/by/3.0/";
 
@@ -191,7 +192,7 @@ public class OptionsPopup:PageComponent
 		// The product id is the shared prefix plus "noads".
 		IAP.Instance.Buy(Main.Instance.iapprefix+"noads",(IAP.eTransactionResult tr) => {
 
-			if(tr==IAP.eTransactionResult.SUCCESS)
+			if(tr==IAP.eTransactionResult.Succeeded)
 			{
 				// On success ad removal is recorded in three places: the prefs flag, the profile
 				// entry and the runtime Data flag. Whatever reads only one of them still sees the
@@ -227,7 +228,7 @@ public class OptionsPopup:PageComponent
 
 	protected void OnBtnRestorePurchases()
 	{
-		IAP.Instance.Restore();
+		IAP.Instance.Restore((IAP.eTransactionResult tr) => { });
 	}
 
 	protected void OnBtnBack()

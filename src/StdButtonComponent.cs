@@ -1,0 +1,90 @@
+using UnityEngine;
+
+/// <summary>
+/// A StdButton that lives on a GameObject: EntityFactory.CreateButtonGameObject sets the fields and
+/// calls Create. Like FSpriteComponent, Start attaches the button to the parent object's
+/// ISpriteContainer, and the button follows the transform (y + z as height).
+/// </summary>
+public class StdButtonComponent : MonoBehaviour
+{
+    public float width = 250f;
+    public float height = 100f;
+    public string text = string.Empty;
+    public string btnnormal = "btnNormal.png";
+    public string btnclicked = "btnNormal.png";
+    public string fontName = "LuckiestGuy";
+    public Color color = Color.white;
+    public int fontSize = 32;
+    public bool sliced = false;
+
+    protected StdButton btn;
+
+    public StdButton Btn
+    {
+        get { return btn; }
+    }
+
+    public void Create()
+    {
+        btn = new StdButton(width, height, text, btnnormal, btnclicked, fontName, color, fontSize, sliced);
+        UpdatePosition();
+    }
+
+    public void Start()
+    {
+        ISpriteContainer temp = this.gameObject.transform.parent.gameObject.GetComponent(typeof(ISpriteContainer)) as ISpriteContainer;
+
+        if (temp != null)
+        {
+            temp.Container.AddChild(btn);
+        }
+
+        UpdatePosition();
+    }
+
+    public void OnDisable()
+    {
+        if (btn != null)
+            btn.RemoveFromContainer();
+    }
+
+    void Update()
+    {
+        UpdatePosition();
+    }
+
+    protected void UpdatePosition()
+    {
+        btn.SetPosition(this.gameObject.transform.position.x, this.gameObject.transform.position.y + this.gameObject.transform.position.z);
+    }
+
+    public void Show()
+    {
+        btn.isVisible = true;
+    }
+
+    public void Hide()
+    {
+        btn.isVisible = false;
+    }
+
+    /// <summary>
+    /// Draws attention: the button's scale pulses between 1 and 1.1 until StopBump.
+    /// </summary>
+    public void Bump()
+    {
+        iTween.Stop(gameObject);
+        iTween.ValueTo(gameObject, iTween.Hash("from", 1f, "to", 1.1f, "time", 0.5f, "easetype", iTween.EaseType.easeInOutSine, "looptype", iTween.LoopType.pingPong, "onupdate", "updatebump"));
+    }
+
+    public void StopBump()
+    {
+        iTween.Stop(gameObject);
+        btn.scale = 1f;
+    }
+
+    protected void updatebump(float value)
+    {
+        btn.scale = value;
+    }
+}
