@@ -57,7 +57,7 @@ public class FAnimatedSpriteInstance : FAnimatedSprite
     protected void ShowFrame()
     {
         element = current.frames[frame].element;
-        HandleElementChanged();
+        SpriteManager.Instance.ApplyHotSpot(this);
     }
 
     protected void HandleUpdate()

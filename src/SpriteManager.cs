@@ -29,13 +29,21 @@ public class SpriteManager
         else
             sprite = new FSprite(spriteID);
 
+        ApplyHotSpot(sprite);
+        return sprite as T;
+    }
+
+    /// <summary>
+    /// Gives the sprite the anchor of its current element, when the HotSpots file has one.
+    /// </summary>
+    public void ApplyHotSpot(FSprite sprite)
+    {
         Vector2 hotspot;
         if (hotspots.TryGetValue(sprite.element.name, out hotspot))
         {
             sprite.anchorX = hotspot.x;
             sprite.anchorY = hotspot.y;
         }
-        return sprite as T;
     }
 
     /// <summary>

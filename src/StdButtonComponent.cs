@@ -7,15 +7,16 @@ using UnityEngine;
 /// </summary>
 public class StdButtonComponent : MonoBehaviour
 {
-    public float width = 250f;
-    public float height = 100f;
-    public string text = string.Empty;
-    public string btnnormal = "btnNormal.png";
-    public string btnclicked = "btnNormal.png";
-    public string fontName = "LuckiestGuy";
-    public Color color = Color.white;
-    public int fontSize = 32;
-    public bool sliced = false;
+    public float width;
+    public float height;
+    public string text;
+    public string btnnormal;
+    public string btnclicked;
+    public string fontName;
+    // The label colour.
+    public Color color;
+    public int fontSize;
+    public bool sliced;
 
     protected StdButton btn;
 

@@ -19,7 +19,8 @@ public class Webrequest : MonoBehaviour
     public delegate void RequestResponseDelegate(Webrequest.RequestStatus s, string response, object json);
 
     /// <summary>
-    /// Actions are sent as GET &lt;server&gt;&lt;action&gt;?json=&lt;escaped json&gt;.
+    /// The game's server. An action goes out as a GET of ServerUrl + action + "?json=" + the
+    /// escaped JSON.
     /// </summary>
     public const string ServerUrl = "http://api.submarine-runner.example/";
 
@@ -46,7 +47,7 @@ public class Webrequest : MonoBehaviour
 
     protected IEnumerator JsonRequest(string action, string parameters, RequestResponseDelegate d)
     {
-        WWW www = new WWW(ServerUrl + action + "?json=" + Uri.EscapeDataString(parameters ?? string.Empty));
+        WWW www = new WWW(ServerUrl + action + "?json=" + WWW.EscapeURL(parameters));
 
         yield return www;
 
