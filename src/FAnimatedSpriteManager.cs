@@ -8,23 +8,21 @@ public class FAnimatedSpriteManager
 {
     private static FAnimatedSpriteManager m_instance = null;
 
-    protected FAtlasManager atlasmanager;
     protected Dictionary<string, Dictionary<string, FAnimation>> sprites = new Dictionary<string, Dictionary<string, FAnimation>>();
 
     /// <summary>
-    /// Built on first use, and again when Futile has loaded its atlases anew.
+    /// Built on first use, after Futile has loaded its atlases.
     /// </summary>
     public static FAnimatedSpriteManager Get()
     {
-        if (m_instance == null || m_instance.atlasmanager != Futile.atlasManager)
+        if (m_instance == null)
             m_instance = new FAnimatedSpriteManager();
         return m_instance;
     }
 
     protected FAnimatedSpriteManager()
     {
-        atlasmanager = Futile.atlasManager;
-        foreach (FAtlas atlas in atlasmanager.Atlases)
+        foreach (FAtlas atlas in Futile.atlasManager.Atlases)
         {
             foreach (FAtlasElement element in atlas.elements)
             {

@@ -30,13 +30,6 @@ public class Futile : MonoBehaviour {
 
     void Awake() {
         instance = this;
-        // A new scene: nothing from an earlier one is kept.
-        screen = null;
-        stage = null;
-        atlasManager = null;
-        touchManager = null;
-        resourceSuffix = "";
-        displayScale = 1f;
 
         CameraHolder = new GameObject("CameraHolder");
         CameraHolder.transform.parent = transform;

@@ -12,12 +12,6 @@ public static class Language {
 
     static LanguageCode current;
     static Dictionary<string, string> texts;
-    static Futile scene;   // the scene the texts were read in: a fresh scene reads them again
-
-    /// <summary>Forgets the loaded language, so the next call reads the choice and the file again.</summary>
-    internal static void Reset() {
-        texts = null;
-    }
 
     public static string Get(string key) {
         Load();
@@ -57,10 +51,9 @@ public static class Language {
     }
 
     static void Load() {
-        if (texts != null && ReferenceEquals(scene, Futile.instance)) {
+        if (texts != null) {
             return;
         }
-        scene = Futile.instance;
         string code = PlayerPrefs.HasKey(PrefsKey) ? PlayerPrefs.GetString(PrefsKey) : new LocalizationSettings().defaultLangCode;
         current = LocalizationSettings.GetLanguageEnum(code);
         texts = new Dictionary<string, string>();

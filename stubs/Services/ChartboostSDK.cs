@@ -41,12 +41,6 @@ namespace ChartboostSDK {
 
         static readonly HashSet<string> cached = new HashSet<string>();
 
-        internal static void Reset() {
-            didCompleteRewardedVideo = null;
-            didDisplayInterstitial = null;
-            didFailToLoadInterstitial = null;
-            cached.Clear();
-        }
 
         static bool Call(string call, CBLocation location, string kind = null) {
             Debug.Log("[Chartboost] " + call + " " + location);

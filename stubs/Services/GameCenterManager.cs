@@ -13,9 +13,6 @@ public class GameCenterManager {
         get { return instance; }
     }
 
-    internal static void Reset() {
-        instance = null;
-    }
 
     public static void Create() {
         Debug.Log("[GameCenter] Create");

@@ -44,16 +44,6 @@ public static class Unibiller {
     static readonly Dictionary<string, int> toComplete = new Dictionary<string, int>();
     static Answerer answerer;
 
-    internal static void Reset() {
-        onBillerReady = null;
-        onTransactionsRestored = null;
-        onPurchaseCancelled = null;
-        onPurchaseFailed = null;
-        onPurchaseCompleteEvent = null;
-        counts.Clear();
-        toComplete.Clear();
-        answerer = null;
-    }
 
     /// <summary>Tests only: the store has one more purchase of productId.</summary>
     internal static void RecordPurchase(string productId) {

@@ -8,11 +8,6 @@ public static class Vungle {
 
     static bool initialised;
 
-    internal static void Reset() {
-        onAdStartedEvent = null;
-        onAdEndedEvent = null;
-        initialised = false;
-    }
 
     public static void init(string androidAppId, string iosAppId) {
         Debug.Log("[Vungle] init " + androidAppId + " " + iosAppId);

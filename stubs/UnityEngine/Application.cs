@@ -95,10 +95,6 @@ namespace UnityEngine {
             }
         }
 
-        internal static void Reset() {
-            cache = null;
-        }
-
         static void Set<T>(Dictionary<string, T> into, string key, T value) {
             Prefs.ints.Remove(key);
             Prefs.floats.Remove(key);

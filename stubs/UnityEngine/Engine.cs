@@ -24,27 +24,8 @@ namespace UnityEngine {
             public double until;   // scaled time a WaitForSeconds ends
         }
 
-        // A fresh world: every object gone at once (no messages), time, input, log callback and
-        // PlayerPrefs cache cleared, settings and the layer matrix read again.
+        // The start: the settings and the layer matrix are read; the world is empty.
         internal static void Reset() {
-            foreach (GameObject go in objects) {
-                go.destroyed = true;
-            }
-            foreach (Component c in components) {
-                c.destroyed = true;
-            }
-            objects.Clear();
-            components.Clear();
-            destroyQueue.Clear();
-            routines.Clear();
-            touching.Clear();
-            frameCount = 0;
-            Time.time = Time.unscaledTime = 0;
-            Time.timeScale = 1;
-            AudioListener.volume = 1;
-            Input.Reset();
-            Application.logCallback = null;
-            PlayerPrefs.Reset();
             Application.ReadSettings();
             ignoredLayers = Resources.ReadLayerMatrix();
         }

@@ -28,11 +28,6 @@ namespace UnityEngine {
         internal static void SetTouches(params Touch[] t) { _touches = t; }
 
         internal static void EndFrame() { down.Clear(); }
-
-        internal static void Reset() {
-            down.Clear();
-            _touches = new Touch[0];
-        }
     }
 
     public static class Time {
