@@ -159,7 +159,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
         }
         set {
             coins = value;
-            // Every 100 coins is traded for one heart, capped at healthmax, and the remainder
+            // Every 100 coins is traded for one heart, up to healthmax, and the remainder
             // carries over. For example, 98 plus 5 gives 3 coins and +1 health. Only one wrap is
             // handled per assignment, so a single gain of 200 or more leaves coins at or above 100
             // until the next change.
@@ -169,7 +169,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
                 // This needs the submarine to exist, so coins must not be set before StartGame has
                 // created it.
                 var sub = submarine.GetComponent<SubmarineComponent>();
-                sub.health = Math.Min(sub.health + 1, healthmax);
+                sub.health = Math.Max(sub.health, Math.Min(sub.health + 1, healthmax));
                 UpdateHealth(sub.health);
             }
             labelcoins.text = coins.ToString();
@@ -698,11 +698,10 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 			else
 			{
 				 
-                // The release clears fired before FireBomb runs. A tap whose end arrives in the
-                // same call can therefore fire again if reload is already over.
+                // The release only clears fired, so one press fires one torpedo.
                 if(touch.phase == TouchPhase.Ended)
 					fired = false;
-				
+				else
 				FireBomb();
 			}
 		}

@@ -35,9 +35,9 @@ namespace ChartboostSDK {
     public static class Chartboost {
         public static event Action<CBLocation, int> didCompleteRewardedVideo;
         public static event Action<CBLocation> didDisplayInterstitial;
-#pragma warning disable CS0414 // never raised: no load fails here
+#pragma warning disable CS0067 // never raised: no load fails here
         public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
-#pragma warning restore CS0414
+#pragma warning restore CS0067
 
         static readonly HashSet<string> cached = new HashSet<string>();
 

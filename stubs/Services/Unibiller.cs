@@ -34,9 +34,9 @@ public class PurchaseEvent {
 public static class Unibiller {
     public static event Action<UnibillState> onBillerReady;
     public static event Action<bool> onTransactionsRestored;
-#pragma warning disable CS0414 // never raised: nobody cancels here
+#pragma warning disable CS0067 // never raised: nobody cancels here
     public static event Action<PurchasableItem> onPurchaseCancelled;
-#pragma warning restore CS0414
+#pragma warning restore CS0067
     public static event Action<PurchasableItem> onPurchaseFailed;
     public static event Action<PurchaseEvent> onPurchaseCompleteEvent;
 

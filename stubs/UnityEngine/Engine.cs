@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Loader;
 
 namespace UnityEngine {
     internal static class Engine {
@@ -79,7 +80,8 @@ namespace UnityEngine {
         }
 
         static Type Search(string fullName) {
-            return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(fullName)).FirstOrDefault(t => t != null);
+            // The game's assemblies are those loaded beside this one.
+            return AssemblyLoadContext.GetLoadContext(typeof(Engine).Assembly).Assemblies.Select(a => a.GetType(fullName)).FirstOrDefault(t => t != null);
         }
 
         // Constructs a component on the object; no messages yet.
