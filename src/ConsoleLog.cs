@@ -124,13 +124,13 @@ public class ConsoleLog
 		logfile.Flush();
 
         logtexts[cursor] = text;
+        cursor = (cursor + 1) % maxlines;
 
         // The on-screen text is rebuilt only while visible; UpdateText refreshes it on opening.
         if (consoleexceptiontxt.isVisible && consoleexceptiontxt.stage != null)
         {
             UpdateText();
         }
-        cursor = (cursor + 1) % maxlines;
 	}
 
 	protected void HandleLog(string logString, string stackTrace, LogType type)

@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>The rules the jobs rest on: data parsing, utilities, events, console, log, profile, web.</summary>
+public class SystemRuleTests {
+    static string Prefs(string json) {
+        string dir = Directory.CreateTempSubdirectory("subrunner").FullName;
+        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), json);
+        return dir;
+    }
+
+    static string Printed(Action a) {
+        TextWriter previous = System.Console.Out;
+        StringWriter output = new StringWriter();
+        System.Console.SetOut(output);
+        try {
+            a();
+        } finally {
+            System.Console.SetOut(previous);
+        }
+        return output.ToString();
+    }
+
+    static object Member(object o, string name) {
+        return o.GetType().GetProperty(name).GetValue(o);
+    }
+
+    static Dictionary<string, object> Profile(World world) {
+        return (Dictionary<string, object>)Member(Member(world.Get("Main", "Instance"), "Profile"), "Dictionary");
+    }
+
+    // Main.Instance.SendJsonRequest with a callback that records "status|text|json", then frames.
+    static void Send(World world, string action, List<string> got) {
+        object main = world.Get("Main", "Instance");
+        Type type = world.Type("Webrequest+RequestResponseDelegate");
+        ParameterExpression[] ps = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+        Expression joined = Expression.Call(typeof(string).GetMethod("Join", new[] { typeof(string), typeof(object[]) }), Expression.Constant("|"),
+            Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
+        Delegate d = Expression.Lambda(type, Expression.Call(Expression.Constant(got), "Add", null, joined), ps).Compile();
+        main.GetType().GetMethod("SendJsonRequest").Invoke(main, new object[] { action, "{}", d });
+        world.Do("wait 0.1");
+    }
+
+    [Fact]
+    public void RemoteSheetsStoreEachSettingKindAndReplaceSubDatas() {
+        using LocalServer server = new LocalServer(p => p.Contains("SETTINGS") ? "speedup\t1,5\nlives\t7\nconsolelog\tTRUE\nmoregames\tno\n"
+            : p.Contains("SUBDATAS") ? "map\tLife\tName\nKiwitiki\t3\tA\nKiwitiki\t4\tB\nNautilus\t5\n" : null);
+        using World world = new World(webBase: server.Base);
+        string log = world.Do("wait 0.1");
+        Assert.Contains("speedup = 1.5\nlives = 7\nconsolelog = TRUE\nmoregames = FALSE\n", log);
+        Assert.True((bool)world.Get("Data", "consolelog"));
+        Assert.Contains("! Error Duplicate Kiwitiki", log);
+        Dictionary<string, object> subs = (Dictionary<string, object>)world.Get("Data", "SubDatas");
+        Assert.Equal(new[] { "Kiwitiki" }, subs.Keys);
+        Assert.Equal(new Dictionary<string, object> { ["Life"] = 4, ["Name"] = "B" }, subs["Kiwitiki"]);
+
+        List<object> list = (List<object>)world.Call("Data", "loadcsv", "name;n\nx,5\ny\tz", "t", false);
+        Assert.Equal(new Dictionary<string, object> { ["name"] = "x", ["n"] = 5 }, list[0]);
+        Assert.Equal(new Dictionary<string, object> { ["name"] = "y", ["n"] = "z" }, list[1]);
+    }
+
+    [Fact]
+    public void GetFieldValueCastsOrLogsAndDefaults() {
+        Dictionary<string, object> d = new Dictionary<string, object> { ["s"] = "x", ["i"] = 5, ["f"] = 2.7 };
+        Assert.Equal("x", d.GetFieldValue<string>("s"));
+        Assert.True(d.GetFieldValue<bool>("missing", true));
+        Assert.Equal(3, d.GetFieldValue("f"));
+        string log = Printed(() => {
+            Assert.Null(d.GetFieldValue<string>("i"));
+            Assert.Equal(9L, d.GetFieldValue<long>("i", 9L));
+            Assert.Equal(7, d.GetFieldValue("s", 7));
+        });
+        Assert.Contains("Error trying to cast System.Int32 into type System.String", log);
+        Assert.Contains("Error trying to cast System.Int32 into type System.Int64", log);
+        Assert.Contains("Error trying to cast System.String into type System.Int32", log);
+    }
+
+    [Fact]
+    public void ShuffleBagGivesEveryItemOncePerCycleByWeight() {
+        ShuffleBag<string> bag = new ShuffleBag<string>();
+        bag.Add("a");
+        bag.Add("b", 3);
+        for (int cycle = 0; cycle < 10; cycle++) {
+            Assert.Equal("abbb", string.Concat(Enumerable.Range(0, 4).Select(i => bag.Next()).OrderBy(s => s)));
+        }
+    }
+
+    [Fact]
+    public void InvokersRunOnceWhenDueAndCancelOrLogErrors() {
+        EventManager events = EventManager.Instance;
+        int next = 0, timed = 0, cancelled = 0, failed = 0, key = 0;
+        events.InvokeNextFrame(() => next++);
+        events.InvokeInTime(1f, () => timed++);
+        events.InvokeInTime(0f, () => cancelled++).Cancel();
+        events.InvokeNextFrame(() => { failed++; throw new Exception("boom"); });
+        events.InvokeOnKeyPressed(() => key++);
+        string log = Printed(() => events.DoUpdate(0.5f));
+        Assert.Contains("Error invoking action boom", log);
+        Assert.Equal((1, 0, 0, 1, 0), (next, timed, cancelled, failed, key));
+        UnityEngine.Input.PressKey(UnityEngine.KeyCode.Q);
+        events.DoUpdate(0.5f);
+        Assert.Equal((1, 1, 0, 1, 1), (next, timed, cancelled, failed, key));
+        events.DoUpdate(1f);
+        UnityEngine.Input.EndFrame();
+        Assert.Equal((1, 1, 0, 1, 1), (next, timed, cancelled, failed, key));
+    }
+
+    [Fact]
+    public void TimeTriggerFiresOnceAfterItsTimeAndStopCancels() {
+        TimeTrigger trigger = new TimeTrigger();
+        int fired = 0;
+        trigger.OnEvent += b => fired++;
+        trigger.Start(1f);
+        trigger.Start(1f);
+        EventManager.Instance.DoUpdate(0.5f);
+        Assert.Equal(0, fired);
+        EventManager.Instance.DoUpdate(0.5f);
+        Assert.Equal(1, fired);
+        EventManager.Instance.DoUpdate(1f);
+        Assert.Equal(1, fired);
+        trigger.Start(1f);
+        trigger.Stop();
+        EventManager.Instance.DoUpdate(2f);
+        Assert.Equal(1, fired);
+    }
+
+    [Fact]
+    public void ConsoleTogglesWhenBothCornersBecomeHeldAndByKeys() {
+        using World world = new World(Prefs("{\"ints\":{\"consolelog\":1}}"), development: true);
+        world.Do("wait 1");
+        Assert.DoesNotContain("Console", world.Do("hold 45 45 1", "hold 45 45 45 720 1"));
+        Assert.Equal("Console ON\n", world.Do("hold 45 45 980 720 1"));
+        Assert.Contains("1  Toggle Log", world.Do("show"));
+        Assert.Equal("Console OFF\n", world.Do("wait 0.1", "hold 980 720 45 45 0.5"));
+        Assert.Equal("Console ON\nConsole OFF\n", world.Do("key Q", "key BackQuote"));
+        string scales = world.Do("key KeypadPlus", "key KeypadPlus", "key KeypadMinus", "key KeypadMinus", "key KeypadMinus", "key KeypadMinus", "key KeypadMinus");
+        Assert.Equal("2 2 1 0.5 0.25 0.125 0.1", string.Join(" ", Regex.Matches(scales, "Time Scale = (.*)").Select(m => m.Groups[1].Value)));
+    }
+
+    [Fact]
+    public void ConsoleLogShowsTheLastTenLinesOldestFirst() {
+        using World world = new World(Prefs("{\"ints\":{\"consolelog\":1}}"));
+        for (int i = 0; i < 12; i++) {
+            world.Call("ConsoleLog", "Log", "line" + i);
+        }
+        object log = world.Get("ConsoleLog", "Instance");
+        log.GetType().GetProperty("Active").SetValue(log, true);
+        Func<string> shown = () => string.Join(" ", Regex.Matches(world.Do("show"), "\"line(\\d+)\"").Select(m => m.Groups[1].Value));
+        Assert.Equal("2 3 4 5 6 7 8 9 10 11", shown());
+        world.Call("ConsoleLog", "Log", "line12");
+        Assert.Equal("3 4 5 6 7 8 9 10 11 12", shown());
+    }
+
+    [Fact]
+    public void ProfileLoadsFromPrefsOrFileAndABrokenOneGivesAFreshProfile() {
+        string dir = Directory.CreateTempSubdirectory("subrunner").FullName;
+        File.WriteAllText(Path.Combine(dir, "profile"), "{\"bd\":42}\n");
+        using (World world = new World(dir)) {
+            Assert.Equal(42, Profile(world)["bd"]);
+            Profile(world)["kept"] = "yes";
+            object profile = Member(world.Get("Main", "Instance"), "Profile");
+            profile.GetType().GetMethod("Save").Invoke(profile, null);
+        }
+        using (World world = new World(dir)) {
+            Assert.Equal("yes", Profile(world)["kept"]);
+        }
+        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"strings\":{\"profile\":\"{broken\"}}");
+        using (World world = new World(dir)) {
+            Assert.Contains("CreateDefaultProfile", world.All);
+            Assert.False(Profile(world).ContainsKey("bd"));
+            Assert.Equal("localuser", Profile(world)["user"]);
+        }
+    }
+
+    [Fact]
+    public void LanguageFallsBackToEnglishAndToTheKey() {
+        using World world = new World(Prefs("{\"strings\":{\"language\":\"xx\"}}"));
+        Assert.Contains("There is no language: [XX]", world.All);
+        Assert.Equal("EN", world.Call("Language", "CurrentLanguage").ToString());
+        Assert.Equal("No such text", world.Call("Language", "Get", "No such text"));
+        Assert.Contains("label \"SELECT YOUR SUBMARINE\"", world.Do("show"));
+    }
+
+    [Fact]
+    public void WebrequestSucceedsOnlyWithAJsonObjectAnswer() {
+        using LocalServer server = new LocalServer(p => p.StartsWith("/json?") ? "{\"a\":1}" : p.StartsWith("/text?") ? "hello" : null);
+        using World world = new World(webBase: server.Base);
+        List<string> got = new List<string>();
+        Send(world, "json", got);
+        Send(world, "text", got);
+        Send(world, "none", got);
+        world.Set("Application", "wwwBase", "http://127.0.0.1:1");
+        Send(world, "down", got);
+        Assert.Equal(4, got.Count);
+        Assert.Equal("RequestSucceeded|{\"a\":1}|System.Collections.Generic.Dictionary`2[System.String,System.Object]", got[0]);
+        Assert.Equal("RequestFailed|hello|", got[1]);
+        Assert.Matches("^RequestFailed\\|.*404.*\\|$", got[2]);
+        Assert.Matches("^RequestFailed\\|.+\\|$", got[3]);
+    }
+
+    [Fact]
+    public void OfflineEveryActionButVerifyShowsCouldNotConnect() {
+        using World world = new World();
+        List<string> got = new List<string>();
+        Send(world, "verify", got);
+        Assert.Equal(new[] { "RequestFailed|Could not resolve host: offline|" }, got);
+        Assert.DoesNotContain("Could not connect...", world.Do("show"));
+        Send(world, "getuserid", got);
+        Assert.Single(got);
+        Assert.Contains("label \"Could not connect...\"", world.Do("show"));
+    }
+}
