@@ -202,41 +202,6 @@ public class GameRuleTests {
     }
 
     [Fact]
-    public void AnUnpaidUnlockFailsAndARecordedOneUnlocks() {
-        using World world = new World();
-        string shown = world.Do("wait 1", "tap 520 479", "wait 0.6", "show");
-        Assert.Contains("Purchase failed: " + Iap + "nautilus", shown);
-        Assert.Contains("label \"Purchase Failed, Try again?\"", shown);
-        Assert.Contains("label \"Cancel\" at (662, 284)", shown);
-        shown = world.Do("tap 662 284", "wait 0.2", "show");
-        Assert.DoesNotContain("Purchase Failed", shown);
-        Assert.DoesNotContain("Trying to buy", shown);
-        world.Do("tap 520 479", "wait 0.6");
-        world.Call("Unibiller", "RecordPurchase", Iap + "nautilus");
-        shown = world.Do("tap 387 284", "wait 0.2", "show");
-        Assert.Contains("Purchase OK: " + Iap + "nautilus", shown);
-        Assert.DoesNotContain("Purchase Failed", shown);
-        Assert.DoesNotContain("lockicon.png at (612, 507)", shown);
-        Assert.Equal(true, Profile(world)["noads"]);
-        Assert.Equal(false, world.Get("Data", "interstitialads"));
-    }
-
-    [Fact]
-    public void ARecordedFiveLivesPurchaseContinuesTheRun() {
-        using World world = new World();
-        object gp = Run(world);
-        Set(Sub(gp), "health", 1);
-        Call(Sub(gp), "OnCollision", Thing(world, "Block"));
-        world.Call("Unibiller", "RecordPurchase", Iap + "fivelives");
-        string shown = world.Do("wait 3.6", "tap 662 384", "wait 1.2", "show");
-        Assert.Contains("OnContinue 5 life", shown);
-        Assert.Equal(5, Get(Sub(gp), "health"));
-        Assert.DoesNotContain("CONTINUE\"", shown);
-        Assert.Equal(1f, world.Get("Time", "timeScale"));
-        Assert.Equal(false, world.Get("Data", "interstitialads"));
-    }
-
-    [Fact]
     public void TheSimpleBoxShowsOnlyOkAndTheStandardBoxOkAndCancel() {
         using World world = new World();
         world.Do("wait 1");

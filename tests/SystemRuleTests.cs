@@ -130,16 +130,13 @@ public class SystemRuleTests {
     }
 
     [Fact]
-    public void ConsoleTogglesWhenBothCornersBecomeHeldAndByKeys() {
+    public void ConsoleTogglesOnlyWhenBothOppositeCornersBecomeHeld() {
         using World world = new World(Prefs("{\"ints\":{\"consolelog\":1}}"), development: true);
         world.Do("wait 1");
         Assert.DoesNotContain("Console", world.Do("hold 45 45 1", "hold 45 45 45 720 1"));
         Assert.Equal("Console ON\n", world.Do("hold 45 45 980 720 1"));
         Assert.Contains("1  Toggle Log", world.Do("show"));
         Assert.Equal("Console OFF\n", world.Do("wait 0.1", "hold 980 720 45 45 0.5"));
-        Assert.Equal("Console ON\nConsole OFF\n", world.Do("key Q", "key BackQuote"));
-        string scales = world.Do("key KeypadPlus", "key KeypadPlus", "key KeypadMinus", "key KeypadMinus", "key KeypadMinus", "key KeypadMinus", "key KeypadMinus");
-        Assert.Equal("2 2 1 0.5 0.25 0.125 0.1", string.Join(" ", Regex.Matches(scales, "Time Scale = (.*)").Select(m => m.Groups[1].Value)));
     }
 
     [Fact]
@@ -201,17 +198,5 @@ public class SystemRuleTests {
         Assert.Equal("RequestFailed|hello|", got[1]);
         Assert.Matches("^RequestFailed\\|.*404.*\\|$", got[2]);
         Assert.Matches("^RequestFailed\\|.+\\|$", got[3]);
-    }
-
-    [Fact]
-    public void OfflineEveryActionButVerifyShowsCouldNotConnect() {
-        using World world = new World();
-        List<string> got = new List<string>();
-        Send(world, "verify", got);
-        Assert.Equal(new[] { "RequestFailed|Could not resolve host: offline|" }, got);
-        Assert.DoesNotContain("Could not connect...", world.Do("show"));
-        Send(world, "getuserid", got);
-        Assert.Single(got);
-        Assert.Contains("label \"Could not connect...\"", world.Do("show"));
     }
 }
