@@ -4,7 +4,7 @@ using System.IO;
 using System.Text.Json;
 
 namespace UnityEngine {
-    public enum RuntimePlatform { IPhonePlayer, Android, LinuxPlayer }
+    public enum RuntimePlatform { IPhonePlayer, Android }
 
     public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
