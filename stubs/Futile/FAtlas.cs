@@ -15,9 +15,9 @@ public class FAtlas {
     public Texture texture { get; private set; }
     public List<FAtlasElement> elements { get; private set; }
 
-    internal FAtlas(string name, int textureWidth, int textureHeight) {
+    internal FAtlas(string name) {
         this.name = name;
-        texture = new Texture2D(textureWidth, textureHeight);
+        texture = new Texture2D();
         elements = new List<FAtlasElement>();
     }
 }
@@ -32,7 +32,7 @@ public class FAtlasManager {
     private Dictionary<string, FAtlasElement> _elementsByName = new Dictionary<string, FAtlasElement>();
 
     internal FAtlasManager() {
-        FAtlas white = new FAtlas("Futile_White", 16, 16);
+        FAtlas white = new FAtlas("Futile_White");
         AddElement(white, "Futile_White", 16, 16);
         _atlases.Add(white);
     }
@@ -48,7 +48,7 @@ public class FAtlasManager {
     }
 
     public void LoadAtlas(string atlasPath) {
-        FAtlas atlas = new FAtlas(atlasPath, 1, 1);
+        FAtlas atlas = new FAtlas(atlasPath);
         foreach (string[] entry in ReadList(atlasPath + Futile.resourceSuffix)) {
             string elementName = entry[0];
             if (Futile.shouldRemoveAtlasElementFileExtensions && elementName.Contains(".")) {
@@ -63,7 +63,7 @@ public class FAtlasManager {
     public void LoadImage(string imagePath) {
         foreach (string[] entry in ReadList("Atlases/images")) {
             if (entry[0] == imagePath + Futile.resourceSuffix) {
-                FAtlas atlas = new FAtlas(imagePath, (int)Size(entry[1]), (int)Size(entry[2]));
+                FAtlas atlas = new FAtlas(imagePath);
                 AddElement(atlas, imagePath, Size(entry[1]), Size(entry[2]));
                 _atlases.Add(atlas);
                 return;

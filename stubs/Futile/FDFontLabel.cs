@@ -1,6 +1,4 @@
 // Replacement for the dynamic-font Futile extension's FDFontLabel and FDynamicFont (written from the game's calls).
-using System.Collections.Generic;
-
 /// <summary>A label in a dynamic (TrueType) font at a size; the text is all that shows here.</summary>
 public class FDFontLabel : FLabel {
     public FDFontLabel(string fontName, string text, float fontSize) : base(fontName, text) {
@@ -8,10 +6,7 @@ public class FDFontLabel : FLabel {
 }
 
 public static class FDynamicFont {
-    private static HashSet<string> _loadedFonts = new HashSet<string>();
-
-    // There are no font files: loading only records the name.
+    // There are no font files and no glyphs: nothing to load.
     public static void LoadDynamicFont(string fontName) {
-        _loadedFonts.Add(fontName);
     }
 }

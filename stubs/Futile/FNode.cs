@@ -140,19 +140,16 @@ public class FContainer : FNode {
         if (node == this) {
             return;
         }
-        if (node._container == this) {
+        bool moving = node._container == this;
+        if (moving) {
             _childNodes.Remove(node);
-            _childNodes.Insert(Math.Min(index, _childNodes.Count), node);
-            HandleChildrenChanged();
-            return;
+        } else {
+            node.RemoveFromContainer();
+            node._container = this;
         }
-        if (node._container != null) {
-            node._container.RemoveChild(node);
-        }
-        node._container = this;
         _childNodes.Insert(Math.Min(index, _childNodes.Count), node);
         HandleChildrenChanged();
-        if (_isOnStage) {
+        if (!moving && _isOnStage) {
             node._stage = _stage;
             node.HandleAddedToStage();
         }

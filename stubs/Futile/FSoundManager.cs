@@ -28,7 +28,7 @@ public static class FSoundManager {
 
     public static AudioClip GetAudioClip(string name) {
         AudioClip clip;
-        if (_clips.TryGetValue(name, out clip) && clip != null) {
+        if (_clips.TryGetValue(name, out clip)) {
             return clip;
         }
         clip = Resources.Load("Audio/" + name) as AudioClip;
@@ -72,7 +72,7 @@ public static class FSoundManager {
         }
     }
 
-    // The sources live on an object of the current scene, made again after a scene reset.
+    // The sources live on an object of the scene, made on first use.
     private static void MakeSources() {
         if (_musicSource == null) {
             GameObject holder = new GameObject("FSoundManager");

@@ -3,10 +3,7 @@ using UnityEngine;
 
 /// <summary>A node standing for a particle GameObject in the scene graph (the game places both).</summary>
 public class FUnityParticleSystemNode : FNode {
-    // The game passes shouldDuplicate false: the object itself is used.
+    // Nothing is drawn, so the node needs nothing of the object.
     public FUnityParticleSystemNode(GameObject gameObject, bool shouldDuplicate) {
-        this.gameObject = gameObject;
     }
-
-    public GameObject gameObject { get; private set; }
 }

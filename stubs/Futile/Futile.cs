@@ -52,7 +52,7 @@ public class Futile : MonoBehaviour {
         if (touchManager == null) {
             return;
         }
-        Touch[] touches = Input.touches ?? new Touch[0];
+        Touch[] touches = Input.touches;
         FTouch[] fTouches = new FTouch[touches.Length];
         for (int i = 0; i < touches.Length; i++) {
             FTouch touch = new FTouch();

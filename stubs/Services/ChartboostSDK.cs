@@ -41,7 +41,6 @@ namespace ChartboostSDK {
 
         static readonly HashSet<string> cached = new HashSet<string>();
 
-
         static bool Call(string call, CBLocation location, string kind = null) {
             Debug.Log("[Chartboost] " + call + " " + location);
             return kind != null && cached.Contains(kind + " " + location);

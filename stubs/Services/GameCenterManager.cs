@@ -13,7 +13,6 @@ public class GameCenterManager {
         get { return instance; }
     }
 
-
     public static void Create() {
         Debug.Log("[GameCenter] Create");
         instance = new GameCenterManager();

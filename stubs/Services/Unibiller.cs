@@ -44,7 +44,6 @@ public static class Unibiller {
     static readonly Dictionary<string, int> toComplete = new Dictionary<string, int>();
     static Answerer answerer;
 
-
     /// <summary>Tests only: the store has one more purchase of productId.</summary>
     internal static void RecordPurchase(string productId) {
         counts[productId] = Count(counts, productId) + 1;

@@ -8,7 +8,6 @@ public static class Vungle {
 
     static bool initialised;
 
-
     public static void init(string androidAppId, string iosAppId) {
         Debug.Log("[Vungle] init " + androidAppId + " " + iosAppId);
         initialised = true;

@@ -44,13 +44,11 @@ namespace UnityEngine {
     public class Texture : Object {
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; }
-        internal int width, height;
     }
 
+    // Blank: there are no pixels.
     public class Texture2D : Texture {
-        internal Texture2D(int width, int height) {
-            this.width = width;
-            this.height = height;
+        internal Texture2D() {
         }
     }
 

@@ -43,7 +43,6 @@ namespace UnityEngine {
         internal static void Frame() {
             frameCount++;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += Time.unscaledDeltaTime;
             MonoBehaviour[] live = components.OfType<MonoBehaviour>().ToArray();
             foreach (MonoBehaviour b in live) {
                 if (!b.started && b.enabled && !b.destroyed) {
@@ -187,20 +186,13 @@ namespace UnityEngine {
                         continue;
                     }
                     now.Add((a, b));
-                    if (!touching.Contains((a, b)) && !a.gameObject.dying && !b.gameObject.dying && !Trigger(a, b)) {
-                        Trigger(b, a);
+                    if (!touching.Contains((a, b)) && !a.gameObject.dying && !b.gameObject.dying
+                        && !a.gameObject.Send("OnTriggerEnter2D", b)) {
+                        b.gameObject.Send("OnTriggerEnter2D", a);
                     }
                 }
             }
             touching = now;
-        }
-
-        static bool Trigger(Collider2D to, Collider2D other) {
-            bool received = false;
-            foreach (Component c in to.gameObject.components.ToArray()) {
-                received |= Call(c, "OnTriggerEnter2D", other);
-            }
-            return received;
         }
 
         static bool Overlap(Collider2D a, Collider2D b) {

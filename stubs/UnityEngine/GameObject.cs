@@ -119,13 +119,18 @@ namespace UnityEngine {
         }
 
         public void SendMessage(string methodName, object value) {
+            if (!Send(methodName, value)) {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        // Calls the method on every script of the object; false when none has it.
+        internal bool Send(string methodName, object value) {
             bool received = false;
             foreach (Component c in components.ToArray()) {
                 received |= Engine.Call(c, methodName, value);
             }
-            if (!received) {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
+            return received;
         }
 
         public static GameObject FindWithTag(string tag) {

@@ -19,7 +19,6 @@ namespace UnityEngine {
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool anyKey { get { return down.Count > 0; } }
         public static Touch[] touches { get { return _touches; } }
-        public static int touchCount { get { return _touches.Length; } }
 
         // GetKeyDown(key) is true during the next frame only.
         internal static void PressKey(KeyCode key) { down.Add(key); }
@@ -35,8 +34,7 @@ namespace UnityEngine {
         public static float deltaTime { get { return unscaledDeltaTime * timeScale; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
         internal static float unscaledDeltaTime { get { return 1 / 60f; } }
-        internal static float realtimeSinceStartup { get { return (float)unscaledTime; } }
-        internal static double time, unscaledTime;   // scaled and unscaled seconds since Reset
+        internal static double time;   // scaled seconds since the start
     }
 
     internal static class Screen {

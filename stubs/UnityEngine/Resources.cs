@@ -25,7 +25,7 @@ namespace UnityEngine {
                 case ".mp3":
                     return new AudioClip { name = name };
                 case ".png":
-                    return new Texture2D(0, 0) { name = name };
+                    return new Texture2D { name = name };
                 default:
                     return null;
             }

@@ -43,7 +43,7 @@ namespace UnityEngine {
         public string text { get { return task != null && task.IsCompletedSuccessfully ? task.Result : ""; } }
 
         // No pixels: a blank texture (src/Webrequest.cs reads it).
-        public Texture2D texture { get { return new Texture2D(0, 0); } }
+        public Texture2D texture { get { return new Texture2D(); } }
 
         public static string EscapeURL(string s) {
             return System.Net.WebUtility.UrlEncode(s);

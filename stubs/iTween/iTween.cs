@@ -177,36 +177,27 @@ public class iTween : MonoBehaviour {
                 value = start.x + (end.x - start.x) * e;
                 break;
             case Kind.MoveTo:
-                t.position = Lerp(start, end, e);
+                t.position = start + (end - start) * e;
                 break;
             case Kind.ScaleTo:
-                t.localScale = Lerp(start, end, e);
+                t.localScale = start + (end - start) * e;
                 break;
             case Kind.PunchScale:
-                t.localScale = Add(start, end, Punch(p));
+                t.localScale = start + end * Punch(p);
                 break;
             case Kind.AudioTo:
                 source.volume = start.x + (end.x - start.x) * e;
                 break;
             case Kind.RotateBy:
-                t.localRotation = Multiply(startRotation, Quaternion.Euler(Add(new Vector3(), end, 360f * e)));
+                t.localRotation = Multiply(startRotation, Quaternion.Euler(end * (360f * e)));
                 break;
             default:
                 // MoveAdd and PunchPosition add only their own change, so other motion still adds up.
-                Vector3 offset = Add(new Vector3(), end, kind == Kind.MoveAdd ? e : Punch(p));
-                t.position = Add(Add(t.position, offset, 1f), applied, -1f);
+                Vector3 offset = end * (kind == Kind.MoveAdd ? e : Punch(p));
+                t.position = t.position + offset - applied;
                 applied = offset;
                 break;
         }
-    }
-
-    static Vector3 Lerp(Vector3 a, Vector3 b, float k) {
-        return new Vector3(a.x + (b.x - a.x) * k, a.y + (b.y - a.y) * k, a.z + (b.z - a.z) * k);
-    }
-
-    /// <summary>a + b * k</summary>
-    static Vector3 Add(Vector3 a, Vector3 b, float k) {
-        return new Vector3(a.x + b.x * k, a.y + b.y * k, a.z + b.z * k);
     }
 
     /// <summary>The quaternion product a * b.</summary>
