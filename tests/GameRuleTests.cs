@@ -2,23 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The rules the jobs rest on, driven in a booted game (reflection steers its state).</summary>
 public class GameRuleTests {
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     const string Iap = "com.example.subrunner.";
-
-    static object Get(object o, string name) {
-        for (Type t = o.GetType(); t != null; t = t.BaseType) {
-            FieldInfo f = t.GetField(name, All);
-            if (f != null) return f.GetValue(o);
-            PropertyInfo p = t.GetProperty(name, All);
-            if (p != null) return p.GetValue(o);
-        }
-        throw new MissingMemberException(name);
-    }
 
     static void Set(object o, string name, object value) {
         o.GetType().GetField(name, All).SetValue(o, value);
@@ -29,24 +18,16 @@ public class GameRuleTests {
             && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args.Select(a => a.GetType()))).Invoke(o, args);
     }
 
-    static int Count(string text, string what) {
-        return Regex.Matches(text, Regex.Escape(what)).Count;
-    }
-
     static object MainOf(World world) {
         return world.Get("Main", "Instance");
-    }
-
-    static IDictionary<string, object> Profile(World world) {
-        return (IDictionary<string, object>)Get(Get(MainOf(world), "Profile"), "Dictionary");
     }
 
     /// <summary>Starts a Kiwitiki run (3 hearts, 3 s reload) whose given pattern bags hold only a missing pattern.</summary>
     static object Run(World world, params string[] bags) {
         world.Do("wait 1");
-        object gp = Call(Get(MainOf(world), "Gamepage"), "GetComponent", "GamePage");
+        object gp = Call(World.Member(MainOf(world), "Gamepage"), "GetComponent", "GamePage");
         foreach (string bag in bags.Length > 0 ? bags : new[] { "patterns", "enemy_patterns" }) {
-            List<string> items = (List<string>)Get(Get(gp, bag), "items");
+            List<string> items = (List<string>)World.Member(World.Member(gp, bag), "items");
             items.Clear();
             items.Add("Missing/Pattern");
         }
@@ -55,7 +36,7 @@ public class GameRuleTests {
     }
 
     static object Sub(object gp) {
-        return Call(Get(gp, "submarine"), "GetComponent", "SubmarineComponent");
+        return Call(World.Member(gp, "submarine"), "GetComponent", "SubmarineComponent");
     }
 
     static object Thing(World world, string tag) {
@@ -69,7 +50,7 @@ public class GameRuleTests {
         using World world = new World();
         Run(world, "patterns");
         string log = world.Do("wait 7", "show");
-        Assert.True(Count(world.All, "Error trying to spawn pattern: Missing/Pattern") >= 2, log);
+        Assert.True(World.Count(world.All, "Error trying to spawn pattern: Missing/Pattern") >= 2, log);
         Assert.Contains("(Clone) bounds", log);
         Assert.Matches(@"label ""2\d\dm"" at \(984, 688\)", log);
     }
@@ -86,13 +67,13 @@ public class GameRuleTests {
         Call(sub, "OnCollision", coin);
         string shown = world.Do("show");
         Assert.Contains("label \"0\" at (944, 648)", shown);
-        Assert.Equal(2, Count(shown, "sprite hearth.png"));
-        Assert.Equal(1, Count(shown, "sprite hearth-empty.png"));
+        Assert.Equal(2, World.Count(shown, "sprite hearth.png"));
+        Assert.Equal(1, World.Count(shown, "sprite hearth-empty.png"));
         Set(sub, "health", 3);
         Set(gp, "coins", 99);
         Call(sub, "OnCollision", coin);
-        Assert.Equal(3, Get(sub, "health"));
-        Assert.Equal(0, Get(gp, "coins"));
+        Assert.Equal(3, World.Member(sub, "health"));
+        Assert.Equal(0, World.Member(gp, "coins"));
     }
 
     [Fact]
@@ -103,7 +84,7 @@ public class GameRuleTests {
         Set(sub, "health", 5);
         Set(gp, "coins", 99);
         Call(sub, "OnCollision", Thing(world, "Coin"));
-        Assert.Equal(5, Get(sub, "health"));
+        Assert.Equal(5, World.Member(sub, "health"));
     }
 
     [Fact]
@@ -114,19 +95,19 @@ public class GameRuleTests {
         Call(sub, "OnCollision", block);
         Call(sub, "OnCollision", block);
         string shown = world.Do("wait 2.8", "show");
-        Assert.Equal(2, Count(shown, "sprite hearth.png"));
+        Assert.Equal(2, World.Count(shown, "sprite hearth.png"));
         Call(sub, "OnCollision", block);
-        Assert.Equal(2, Get(sub, "health"));
+        Assert.Equal(2, World.Member(sub, "health"));
         world.Do("wait 0.3");
         Call(sub, "OnCollision", block);
-        Assert.Equal(1, Get(sub, "health"));
+        Assert.Equal(1, World.Member(sub, "health"));
         world.Do("wait 3.1");
         Call(sub, "OnCollision", block);
         Call(sub, "OnCollision", block);
-        Assert.Equal(0, Get(sub, "health"));
-        Assert.True((bool)Get(gp, "dead"));
+        Assert.Equal(0, World.Member(sub, "health"));
+        Assert.True((bool)World.Member(gp, "dead"));
         shown = world.Do("wait 3.5", "show");
-        Assert.Equal(3, Count(shown, "sprite hearth-empty.png"));
+        Assert.Equal(3, World.Count(shown, "sprite hearth-empty.png"));
         Assert.Contains("label \"GET 1 FREE LIFE AND CONTINUE\"", shown);
     }
 
@@ -135,33 +116,33 @@ public class GameRuleTests {
         using World world = new World();
         Run(world);
         string shown = world.Do("tap 800 300", "show");
-        Assert.Equal(1, Count(shown, "CreateBomb Classic"));
+        Assert.Equal(1, World.Count(shown, "CreateBomb Classic"));
         Assert.Contains("label \"3\" at (904, 80)", shown);
         Assert.DoesNotContain("CreateBomb", world.Do("tap 800 300", "wait 2.7", "tap 800 300"));
         Assert.Contains("label \"\" at (904, 80)", world.Do("wait 0.3", "show"));
-        Assert.Equal(1, Count(world.Do("tap 800 300"), "CreateBomb Classic"));
+        Assert.Equal(1, World.Count(world.Do("tap 800 300"), "CreateBomb Classic"));
     }
 
     [Fact]
     public void AHeldPressFiresOneTorpedo() {
         using World world = new World();
         Run(world);
-        Assert.Equal(1, Count(world.Do("hold 800 300 4"), "CreateBomb"));
+        Assert.Equal(1, World.Count(world.Do("hold 800 300 4"), "CreateBomb"));
     }
 
     [Fact]
     public void ThePaceRisesWithDistanceUpToThreeTimes() {
         using World world = new World();
         object gp = Run(world);
-        Assert.InRange((float)Get(gp, "MovingSpeedFactor"), 1f, 1.01f);
+        Assert.InRange((float)World.Member(gp, "MovingSpeedFactor"), 1f, 1.01f);
         Set(gp, "distance", 1000f);
         world.Do("wait 0.1");
-        Assert.InRange((float)Get(gp, "MovingSpeedFactor"), 2f, 2.01f);
-        Assert.InRange((float)Get(gp, "CurrentSpeed"), 600f, 603f);
+        Assert.InRange((float)World.Member(gp, "MovingSpeedFactor"), 2f, 2.01f);
+        Assert.InRange((float)World.Member(gp, "CurrentSpeed"), 600f, 603f);
         Set(gp, "distance", 5000f);
         string shown = world.Do("wait 1", "show");
-        Assert.Equal(3f, Get(gp, "MovingSpeedFactor"));
-        Assert.Equal(900, Get(Get(gp, "closelayer"), "Speed"));
+        Assert.Equal(3f, World.Member(gp, "MovingSpeedFactor"));
+        Assert.Equal(900, World.Member(World.Member(gp, "closelayer"), "Speed"));
         Assert.Contains("label \"5030m\"", shown);
     }
 
@@ -171,15 +152,15 @@ public class GameRuleTests {
         object gp = Run(world);
         Set(gp, "distance", 500.5f);
         Call(gp, "GameOver");
-        Assert.Equal(500, Profile(world)["bd"]);
+        Assert.Equal(500, world.Profile["bd"]);
         world.Do("wait 0.6", "tap 662 204", "wait 0.2");
         Set(gp, "distance", 200f);
         Call(gp, "GameOver");
         string shown = world.Do("wait 0.6", "show");
         Assert.Contains("label \"200m\"", shown);
         Assert.Contains("label \"500m\" at (512, 484)", shown);
-        Assert.Equal(500, Profile(world)["bd"]);
-        Assert.Equal(1, Count(world.All, "\"bd\":500"));
+        Assert.Equal(500, world.Profile["bd"]);
+        Assert.Equal(1, World.Count(world.All, "\"bd\":500"));
         Assert.Contains("label \"500m\" at (997, 212)", world.Do("tap 362 204", "wait 0.2", "show"));
     }
 
@@ -187,10 +168,10 @@ public class GameRuleTests {
     public void PurchaseCountsDecideTheLocksWhenTheStoreIsReady() {
         using (World world = new World()) {
             world.Call("Unibiller", "RecordPurchase", Iap + "barracuda");
-            Profile(world)["Nautilus"] = true;
-            Profile(world)["Kiwitiki"] = false;
+            world.Profile["Nautilus"] = true;
+            world.Profile["Kiwitiki"] = false;
             string shown = world.Do("wait 1", "show");
-            Assert.Equal(3, Count(shown, "lockicon.png"));
+            Assert.Equal(3, World.Count(shown, "lockicon.png"));
             Assert.DoesNotContain("lockicon.png at (282, 507)", shown);
             Assert.Contains("lockicon.png at (612, 507)", shown);
             Assert.DoesNotContain("lockicon.png at (942, 507)", shown);
@@ -205,7 +186,7 @@ public class GameRuleTests {
     public void TheSimpleBoxShowsOnlyOkAndTheStandardBoxOkAndCancel() {
         using World world = new World();
         world.Do("wait 1");
-        object box = Get(MainOf(world), "MessageBox");
+        object box = World.Member(MainOf(world), "MessageBox");
         foreach (string layout in new[] { "stdmessagebox", "simplemessage", "stdmessagebox" }) {
             Call(box, "Show", layout);
             string shown = world.Do("wait 0.6", "show");

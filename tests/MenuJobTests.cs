@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq.Expressions;
 using System.Net;
 using System.Linq;
 using System.Text.Json;
@@ -15,13 +14,6 @@ public class MenuJobTests {
 
     static int Locks(string shown) {
         return Regex.Matches(shown, "lockicon.png").Count;
-    }
-
-    /// <summary>A data path whose PlayerPrefs file holds the given JSON.</summary>
-    static string Prefs(string json) {
-        string path = Directory.CreateTempSubdirectory("subrunner").FullName;
-        File.WriteAllText(Path.Combine(path, "playerprefs.json"), json);
-        return path;
     }
 
     /// <summary>The PlayerPrefs file as written.</summary>
@@ -134,7 +126,7 @@ public class MenuJobTests {
 
     [Fact]
     public void DebugConsoleTogglesAndRunsItsCommands() {
-        using World world = new World(Prefs(ConsoleLogOn), development: true);
+        using World world = new World(World.Prefs(ConsoleLogOn), development: true);
         string shown = world.Do("wait 1", "key Q", "show");
         foreach (string command in new[] { "1  Toggle Log", "2  Send Log", "3  Reload Parameters", "4  Unlock all", "5  Relock all" }) {
             Assert.Contains("label \"" + command + "\"", shown);
@@ -159,7 +151,7 @@ public class MenuJobTests {
 
     [Fact]
     public void LogOverlayShowsTheLastLinesAndExceptions() {
-        using World world = new World(Prefs(ConsoleLogOn), development: true);
+        using World world = new World(World.Prefs(ConsoleLogOn), development: true);
         string shown = world.Do("wait 1", "key Q", "key Alpha1", "show");
         string overlay = shown.Substring(shown.IndexOf("sprite bgblack.png at (-5, -5)"));
         Assert.Equal(10, Regex.Matches(overlay, "label .* at \\(512, ").Count);
@@ -198,7 +190,7 @@ public class MenuJobTests {
             Assert.Contains("\"noads\":true", SavedProfile(world));
             Assert.DoesNotContain("sprite checkbox.png", world.Do("tap 897 129", "wait 0.1", "show"));
         }
-        using (World world = new World(Prefs("{\"ints\":{},\"floats\":{},\"strings\":{\"profile\":\"{broken\"}}"))) {
+        using (World world = new World(World.Prefs("{\"ints\":{},\"floats\":{},\"strings\":{\"profile\":\"{broken\"}}"))) {
             Assert.Contains("CreateDefaultProfile", world.All);
             Assert.Contains("label \"SELECT YOUR SUBMARINE\"", world.Do("wait 1", "show"));
         }
@@ -228,8 +220,9 @@ public class MenuJobTests {
         string asked = null;
         using LocalServer server = new LocalServer(path => { asked = WebUtility.UrlDecode(path); return "{\"ok\":1}"; });
         List<object> answer = new List<object>();
+        Action<object, string, object> keep = (status, text, parsed) => answer.AddRange(new[] { status, text, parsed });
         using (World world = new World(webBase: server.Base)) {
-            Send(world, "score", "{\"bd\":12}", answer);
+            world.SendJsonRequest("score", "{\"bd\":12}", keep);
             world.Do("wait 0.1");
         }
         Assert.Equal("/score?json={\"bd\":12}", asked);
@@ -239,20 +232,10 @@ public class MenuJobTests {
 
         using World offline = new World();
         answer.Clear();
-        Send(offline, "verify", "{}", answer);
+        offline.SendJsonRequest("verify", "{}", keep);
         Assert.DoesNotContain("Could not connect...", offline.Do("wait 0.1", "show"));
         Assert.Equal("RequestFailed", answer[0].ToString());
-        Send(offline, "score", "{}", answer);
+        offline.SendJsonRequest("score", "{}", keep);
         Assert.Contains("label \"Could not connect...\"", offline.Do("wait 0.1", "show"));
-    }
-
-    /// <summary>Main.Instance.SendJsonRequest(action, json, callback), the callback adding status, text and JSON to answer.</summary>
-    static void Send(World world, string action, string json, List<object> answer) {
-        Type type = world.Type("Webrequest+RequestResponseDelegate");
-        ParameterExpression[] args = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-        Action<object, string, object> got = (s, text, parsed) => answer.AddRange(new[] { s, text, parsed });
-        Delegate callback = Expression.Lambda(type, Expression.Invoke(Expression.Constant(got), Expression.Convert(args[0], typeof(object)), args[1], args[2]), args).Compile();
-        object main = world.Get("Main", "Instance");
-        main.GetType().GetMethod("SendJsonRequest").Invoke(main, new object[] { action, json, callback });
     }
 }

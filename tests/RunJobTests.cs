@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -13,31 +12,12 @@ using Xunit;
 public class RunJobTests {
     const string Sub = "sprite Sub01.png at (150, ";
 
-    static object P(object o, string name) {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
-        for (Type t = o.GetType(); t != null; t = t.BaseType) {
-            FieldInfo f = t.GetField(name, flags);
-            if (f != null) {
-                return f.GetValue(o);
-            }
-            PropertyInfo p = t.GetProperty(name, flags | BindingFlags.DeclaredOnly);
-            if (p != null) {
-                return p.GetValue(o);
-            }
-        }
-        throw new MissingMemberException(name);
-    }
-
     static object Page(World w) {
-        return ((dynamic)P(w.Get("Main", "Instance"), "Gamepage")).GetComponent("GamePage");
+        return ((dynamic)World.Member(w.Get("Main", "Instance"), "Gamepage")).GetComponent("GamePage");
     }
 
     static object Submarine(World w) {
-        return ((dynamic)P(Page(w), "Submarine")).GetComponent("SubmarineComponent");
-    }
-
-    static int Count(string shown, string what) {
-        return Regex.Matches(shown, Regex.Escape(what)).Count;
+        return ((dynamic)World.Member(Page(w), "Submarine")).GetComponent("SubmarineComponent");
     }
 
     static int Distance(string shown) {
@@ -46,13 +26,13 @@ public class RunJobTests {
 
     /// <summary>Cancels the game's random spawns and clears what they placed: only the test's patterns meet the submarine.</summary>
     static void Calm(World w) {
-        object page = Page(w), sub = P(page, "Submarine");
-        foreach (object i in (IEnumerable)P(page, "invokers")) {
+        object page = Page(w), sub = World.Member(page, "Submarine");
+        foreach (object i in (IEnumerable)World.Member(page, "invokers")) {
             i.GetType().GetMethod("Cancel").Invoke(i, null);
         }
-        foreach (object t in ((IEnumerable)P(P(P(page, "Objects"), "transform"), "children")).Cast<object>().ToList()) {
-            if (P(t, "gameObject") != sub) {
-                w.Call("Object", "Destroy", P(t, "gameObject"));
+        foreach (object t in ((IEnumerable)World.Member(World.Member(World.Member(page, "Objects"), "transform"), "children")).Cast<object>().ToList()) {
+            if (World.Member(t, "gameObject") != sub) {
+                w.Call("Object", "Destroy", World.Member(t, "gameObject"));
             }
         }
     }
@@ -68,9 +48,9 @@ public class RunJobTests {
     /// <summary>Places one of the game's patterns (half its height given) dx ahead of the submarine, level with it.</summary>
     static void Spawn(World w, string pattern, float half, float dx = 0) {
         object page = Page(w);
-        object pos = P(P(P(page, "Submarine"), "transform"), "position");
-        float x = (float)P(pos, "x") + dx, y = (float)P(pos, "y");
-        w.Call("EntityFactory", "CreatePattern", P(page, "Objects"), pattern, Activator.CreateInstance(w.Type("Vector2"), x, y), y - half, y + half);
+        object pos = World.Member(World.Member(World.Member(page, "Submarine"), "transform"), "position");
+        float x = (float)World.Member(pos, "x") + dx, y = (float)World.Member(pos, "y");
+        w.Call("EntityFactory", "CreatePattern", World.Member(page, "Objects"), pattern, Activator.CreateInstance(w.Type("Vector2"), x, y), y - half, y + half);
     }
 
     /// <summary>The last heart goes on a real contact with a fish; the wreck falls and the continue screen opens.</summary>
@@ -89,7 +69,7 @@ public class RunJobTests {
         Assert.Contains("Current Submarine is Kiwitiki", start);
         Assert.DoesNotContain("Successfully downloaded", world.All);
         Assert.DoesNotContain("Loading...", start);
-        Assert.Equal(3, Count(start, "sprite hearth.png"));
+        Assert.Equal(3, World.Count(start, "sprite hearth.png"));
         Assert.Contains("btnpause.png", start);
         Assert.Contains("btntorpedo.png", start);
         Calm(world);
@@ -98,7 +78,7 @@ public class RunJobTests {
         Assert.True(Distance(sunk) > Distance(start) + 100);
         Assert.Contains(Sub + "624)", world.Do("hold 200 300 4", "show"));
         string fired = world.Do("tap 800 300", "show");
-        Assert.Equal(1, Count(fired, "CreateBomb Classic"));
+        Assert.Equal(1, World.Count(fired, "CreateBomb Classic"));
         Assert.Contains("sprite bomb.png", fired);
         Assert.Contains("label \"3\" at (904, 80)", fired);
         Assert.DoesNotContain("CreateBomb", world.Do("wait 1", "tap 800 300"));
@@ -109,7 +89,7 @@ public class RunJobTests {
         using World world = Run();
         Spawn(world, "Coins/CoinLine", 25);
         string shown = world.Do("wait 0.02", "show");
-        int left = Count(shown, "sprite coin.png");
+        int left = World.Count(shown, "sprite coin.png");
         Assert.InRange(left, 1, 7);
         Assert.Contains("label \"" + (8 - left) + "\" at (944, 648)", shown);
         Assert.Equal("pickup_flower", ((dynamic)world.Get("FSoundManager", "_soundSource")).clip.name);
@@ -122,35 +102,35 @@ public class RunJobTests {
         string shot = world.Do("tap 800 300", "wait 0.5", "show");
         Assert.DoesNotContain("fish.png", shot);
         Assert.DoesNotContain("bomb.png", shot);
-        Assert.Equal(3, Count(shot, "sprite hearth.png"));
+        Assert.Equal(3, World.Count(shot, "sprite hearth.png"));
 
         Spawn(world, "Enemies/OneFish", 25);
-        Assert.Equal(2, Count(world.Do("wait 0.1", "show"), "sprite hearth.png"));
-        dynamic camera = P(P(world.Get("Futile", "instance"), "CameraHolder"), "transform");
+        Assert.Equal(2, World.Count(world.Do("wait 0.1", "show"), "sprite hearth.png"));
+        dynamic camera = World.Member(World.Member(world.Get("Futile", "instance"), "CameraHolder"), "transform");
         Assert.NotEqual(0f, (float)camera.position.x);
         float[] alphas = new float[4];
         for (int i = 0; i < alphas.Length; i++) {
             world.Do("wait 0.05");
-            alphas[i] = ((dynamic)P(Page(world), "submarinesprite")).alpha;
+            alphas[i] = ((dynamic)World.Member(Page(world), "submarinesprite")).alpha;
         }
         Assert.Contains(0.1f, alphas);
         Assert.Contains(1f, alphas);
         Spawn(world, "Concrete/ConcreteBlocksCenter", 75);
-        Assert.Equal(2, Count(world.Do("wait 0.5", "show"), "sprite hearth.png"));
+        Assert.Equal(2, World.Count(world.Do("wait 0.5", "show"), "sprite hearth.png"));
         world.Do("wait 2.6");
         Spawn(world, "Concrete/ConcreteBlocksCenter", 75);
-        Assert.Equal(1, Count(world.Do("wait 0.1", "show"), "sprite hearth.png"));
+        Assert.Equal(1, World.Count(world.Do("wait 0.1", "show"), "sprite hearth.png"));
 
         world.Do("wait 3");
         Spawn(world, "Enemies/OneFish", 25);
         world.Do("wait 0.1");
-        Assert.NotNull(P(Submarine(world), "smoke"));
+        Assert.NotNull(World.Member(Submarine(world), "smoke"));
         string end = world.Do("wait 3.5", "show");
         int d = Distance(end);
-        Assert.Equal(0, Count(end, "sprite hearth.png"));
+        Assert.Equal(0, World.Count(end, "sprite hearth.png"));
         Assert.Contains(Sub + "144)", end);
         Assert.Contains("label \"BEST\"", end);
-        Assert.Equal(2, Count(end, "label \"" + d + "m\" at (512, "));
+        Assert.Equal(2, World.Count(end, "label \"" + d + "m\" at (512, "));
         Assert.Contains("label \"GET 1 FREE LIFE AND CONTINUE\"", end);
     }
 
@@ -173,7 +153,7 @@ public class RunJobTests {
         Die(world);
         string advert = world.Do("tap 362 384", "wait 1.5", "show");
         Assert.Contains("[Vungle] displayAdvert", advert);
-        Assert.Equal(1, Count(advert, "sprite hearth.png"));
+        Assert.Equal(1, World.Count(advert, "sprite hearth.png"));
         Assert.True(Distance(world.Do("wait 0.5", "show")) > Distance(advert));
 
         world.Do("wait 2");
@@ -189,12 +169,12 @@ public class RunJobTests {
         string over = world.Do("tap 512 214", "wait 1", "show");
         Assert.Contains("[GameCenter] SubmitScore " + best + " leaderboard-distance", over);
         Assert.Contains("label \"" + best + "m\" at (512, 574)", over);
-        Assert.Equal(best, (int)((dynamic)P(world.Get("Main", "Instance"), "Profile")).Dictionary["bd"]);
+        Assert.Equal(best, (int)((dynamic)World.Member(world.Get("Main", "Instance"), "Profile")).Dictionary["bd"]);
         Assert.Contains("ShowLeaderboard leaderboard-distance: 1. Player " + best, world.Do("tap 242 384"));
 
         string retry = world.Do("tap 662 204", "wait 0.5", "show");
         Assert.Contains("Current Submarine is Kiwitiki", retry);
-        Assert.Equal(3, Count(retry, "sprite hearth.png"));
+        Assert.Equal(3, World.Count(retry, "sprite hearth.png"));
         Assert.True(Distance(retry) < 30);
         Die(world);
         string menu = world.Do("tap 512 214", "wait 1", "tap 362 204", "wait 0.5", "show");

@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The rules the jobs rest on: data parsing, utilities, events, console, log, profile, web.</summary>
 public class SystemRuleTests {
-    static string Prefs(string json) {
-        string dir = Directory.CreateTempSubdirectory("subrunner").FullName;
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), json);
-        return dir;
-    }
-
     static string Printed(Action a) {
         TextWriter previous = System.Console.Out;
         StringWriter output = new StringWriter();
@@ -24,26 +17,6 @@ public class SystemRuleTests {
             System.Console.SetOut(previous);
         }
         return output.ToString();
-    }
-
-    static object Member(object o, string name) {
-        return o.GetType().GetProperty(name).GetValue(o);
-    }
-
-    static Dictionary<string, object> Profile(World world) {
-        return (Dictionary<string, object>)Member(Member(world.Get("Main", "Instance"), "Profile"), "Dictionary");
-    }
-
-    // Main.Instance.SendJsonRequest with a callback that records "status|text|json", then frames.
-    static void Send(World world, string action, List<string> got) {
-        object main = world.Get("Main", "Instance");
-        Type type = world.Type("Webrequest+RequestResponseDelegate");
-        ParameterExpression[] ps = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-        Expression joined = Expression.Call(typeof(string).GetMethod("Join", new[] { typeof(string), typeof(object[]) }), Expression.Constant("|"),
-            Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
-        Delegate d = Expression.Lambda(type, Expression.Call(Expression.Constant(got), "Add", null, joined), ps).Compile();
-        main.GetType().GetMethod("SendJsonRequest").Invoke(main, new object[] { action, "{}", d });
-        world.Do("wait 0.1");
     }
 
     [Fact]
@@ -131,7 +104,7 @@ public class SystemRuleTests {
 
     [Fact]
     public void ConsoleTogglesOnlyWhenBothOppositeCornersBecomeHeld() {
-        using World world = new World(Prefs("{\"ints\":{\"consolelog\":1}}"), development: true);
+        using World world = new World(World.Prefs("{\"ints\":{\"consolelog\":1}}"), development: true);
         world.Do("wait 1");
         Assert.DoesNotContain("Console", world.Do("hold 45 45 1", "hold 45 45 45 720 1"));
         Assert.Equal("Console ON\n", world.Do("hold 45 45 980 720 1"));
@@ -141,7 +114,7 @@ public class SystemRuleTests {
 
     [Fact]
     public void ConsoleLogShowsTheLastTenLinesOldestFirst() {
-        using World world = new World(Prefs("{\"ints\":{\"consolelog\":1}}"));
+        using World world = new World(World.Prefs("{\"ints\":{\"consolelog\":1}}"));
         for (int i = 0; i < 12; i++) {
             world.Call("ConsoleLog", "Log", "line" + i);
         }
@@ -158,25 +131,25 @@ public class SystemRuleTests {
         string dir = Directory.CreateTempSubdirectory("subrunner").FullName;
         File.WriteAllText(Path.Combine(dir, "profile"), "{\"bd\":42}\n");
         using (World world = new World(dir)) {
-            Assert.Equal(42, Profile(world)["bd"]);
-            Profile(world)["kept"] = "yes";
-            object profile = Member(world.Get("Main", "Instance"), "Profile");
+            Assert.Equal(42, world.Profile["bd"]);
+            world.Profile["kept"] = "yes";
+            object profile = World.Member(world.Get("Main", "Instance"), "Profile");
             profile.GetType().GetMethod("Save").Invoke(profile, null);
         }
         using (World world = new World(dir)) {
-            Assert.Equal("yes", Profile(world)["kept"]);
+            Assert.Equal("yes", world.Profile["kept"]);
         }
         File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"strings\":{\"profile\":\"{broken\"}}");
         using (World world = new World(dir)) {
             Assert.Contains("CreateDefaultProfile", world.All);
-            Assert.False(Profile(world).ContainsKey("bd"));
-            Assert.Equal("localuser", Profile(world)["user"]);
+            Assert.False(world.Profile.ContainsKey("bd"));
+            Assert.Equal("localuser", world.Profile["user"]);
         }
     }
 
     [Fact]
     public void LanguageFallsBackToEnglishAndToTheKey() {
-        using World world = new World(Prefs("{\"strings\":{\"language\":\"xx\"}}"));
+        using World world = new World(World.Prefs("{\"strings\":{\"language\":\"xx\"}}"));
         Assert.Contains("There is no language: [XX]", world.All);
         Assert.Equal("EN", world.Call("Language", "CurrentLanguage").ToString());
         Assert.Equal("No such text", world.Call("Language", "Get", "No such text"));
@@ -188,11 +161,15 @@ public class SystemRuleTests {
         using LocalServer server = new LocalServer(p => p.StartsWith("/json?") ? "{\"a\":1}" : p.StartsWith("/text?") ? "hello" : null);
         using World world = new World(webBase: server.Base);
         List<string> got = new List<string>();
-        Send(world, "json", got);
-        Send(world, "text", got);
-        Send(world, "none", got);
-        world.Set("Application", "wwwBase", "http://127.0.0.1:1");
-        Send(world, "down", got);
+        // Each answer as "status|text|json".
+        Action<object, string, object> answer = (status, text, json) => got.Add(string.Join("|", status, text, json));
+        foreach (string action in new[] { "json", "text", "none", "down" }) {
+            if (action == "down") {
+                world.Set("Application", "wwwBase", "http://127.0.0.1:1");
+            }
+            world.SendJsonRequest(action, "{}", answer);
+            world.Do("wait 0.1");
+        }
         Assert.Equal(4, got.Count);
         Assert.Equal("RequestSucceeded|{\"a\":1}|System.Collections.Generic.Dictionary`2[System.String,System.Object]", got[0]);
         Assert.Equal("RequestFailed|hello|", got[1]);

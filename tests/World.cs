@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Runtime.Loader;
 using Xunit;
 
@@ -63,6 +66,47 @@ public sealed class World : IDisposable {
 
     public void Set(string type, string field, object value) {
         Type(type).GetField(field, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, value);
+    }
+
+    /// <summary>A data path whose PlayerPrefs file holds the given JSON.</summary>
+    public static string Prefs(string json) {
+        string path = Directory.CreateTempSubdirectory("subrunner").FullName;
+        File.WriteAllText(Path.Combine(path, "playerprefs.json"), json);
+        return path;
+    }
+
+    /// <summary>A field or property of o or of a base class, public or not.</summary>
+    public static object Member(object o, string name) {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = o.GetType(); t != null; t = t.BaseType) {
+            FieldInfo f = t.GetField(name, flags);
+            if (f != null) {
+                return f.GetValue(o);
+            }
+            PropertyInfo p = t.GetProperty(name, flags);
+            if (p != null) {
+                return p.GetValue(o);
+            }
+        }
+        throw new MissingMemberException(name);
+    }
+
+    public static int Count(string text, string what) {
+        return Regex.Matches(text, Regex.Escape(what)).Count;
+    }
+
+    /// <summary>Main.Instance.Profile.Dictionary.</summary>
+    public Dictionary<string, object> Profile {
+        get { return (Dictionary<string, object>)Member(Member(Get("Main", "Instance"), "Profile"), "Dictionary"); }
+    }
+
+    /// <summary>Main.Instance.SendJsonRequest(action, json, d), where d hands status, text and JSON to callback.</summary>
+    public void SendJsonRequest(string action, string json, Action<object, string, object> callback) {
+        Type type = Type("Webrequest+RequestResponseDelegate");
+        ParameterExpression[] args = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+        Delegate d = Expression.Lambda(type, Expression.Invoke(Expression.Constant(callback), Expression.Convert(args[0], typeof(object)), args[1], args[2]), args).Compile();
+        object main = Get("Main", "Instance");
+        main.GetType().GetMethod("SendJsonRequest").Invoke(main, new object[] { action, json, d });
     }
 
     /// <summary>Runs Player commands, one a line, and returns what was printed meanwhile.</summary>
