@@ -8,8 +8,19 @@ namespace UnityEngine {
     public static class Resources {
         static string Root { get { return Path.Combine(System.AppContext.BaseDirectory, "Resources"); } }
 
-        // The file path.<ext>; the extension decides what it gives. No file gives null.
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        // Read once, then the same asset each time, as Unity does.
         public static Object Load(string path) {
+            if (!loaded.TryGetValue(path, out Object asset)) {
+                asset = Read(path);
+                loaded[path] = asset;
+            }
+            return asset;
+        }
+
+        // The file path.<ext>; the extension decides what it gives. No file gives null.
+        static Object Read(string path) {
             string dir = Path.Combine(Root, Path.GetDirectoryName(path));
             string name = Path.GetFileName(path);
             string file = Directory.Exists(dir) ? Directory.GetFiles(dir, name + ".*").FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name) : null;
