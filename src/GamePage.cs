@@ -212,9 +212,8 @@ public class GamePage : PageComponent, FMultiTouchableInterface
     protected void updatebump()
     {
         // When health dropped, lasthealth is greater than or equal to newhealth, so no heart is
-        // scaled. lasthealth must stay at or below the heart count or the index runs past the
-        // list.
-        for (var i = lasthealth; i < newhealth; i++) health[i].scale = healthgo.transform.localScale.x;
+        // scaled. Health above healthmax (five lives) has no heart to scale.
+        for (var i = lasthealth; i < newhealth && i < health.Count; i++) health[i].scale = healthgo.transform.localScale.x;
     }
     protected void bumpcomplete()
     {
@@ -324,6 +323,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
         reloadbar.alpha = 0.25f;
         reloadbar.y = 100;
         reloadbar.x = Futile.screen.halfWidth;
+        AddChild(reloadbar);
         healthcontainer.x = Futile.screen.halfWidth;
         healthcontainer.y = Futile.screen.height - 40 * Main.Instance.SpriteScale;
         AddChild(healthcontainer);
@@ -435,7 +435,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 		// The time scale is restored here because the death popup froze time at 0.
 		Time.timeScale = 1;
 		distance = 0;
-		coins = 0;
+		Coins = 0;
 		reloadtimer = 0;
 		dead = false;
 		FSoundManager.PlayMusic("MusicLOOP_Run_Amok",FSoundManager.volume,true);
@@ -576,7 +576,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
             StartGame();
 
 		};
-		gameover.Show(v,prev, newbest);
+		gameover.Show(v,Math.Max(v,prev), newbest);
 
 	}
 

@@ -394,6 +394,10 @@ public class MainMenuPage : PageComponent {
 		if(Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 		}
+		if(Application.platform == RuntimePlatform.Android)
+		{
+			GameCenterManager.Instance.ShowLeaderboard(Main.Instance.Androidleaderboardid);
+		}
 	}
 	
 	protected void OnBtnOptions()

@@ -43,6 +43,7 @@ public class MenuJobTests {
         Assert.Contains("label \"UNLOCK ALL\"", shown);
         Assert.Contains("label \"OPTIONS\"", shown);
         Assert.Contains("btnleaderboard.png", shown);
+        Assert.Contains("[GameCenter] ShowLeaderboard leaderboard-distance", world.Do("tap 737 129"));
     }
 
     [Fact]

@@ -80,6 +80,7 @@ public class RunJobTests {
         string fired = world.Do("tap 800 300", "show");
         Assert.Equal(1, World.Count(fired, "CreateBomb Classic"));
         Assert.Contains("sprite bomb.png", fired);
+        Assert.Contains("sprite sliceblackoverlay.png at (512, 100)", fired);
         Assert.Contains("label \"3\" at (904, 80)", fired);
         Assert.DoesNotContain("CreateBomb", world.Do("wait 1", "tap 800 300"));
     }
@@ -148,6 +149,7 @@ public class RunJobTests {
         Assert.Equal(5, ((dynamic)Submarine(world)).health);
         Assert.False((bool)world.Get("Data", "interstitialads"));
         Assert.DoesNotContain("ABANDON", bought);
+        Assert.DoesNotContain("Exception", world.All);
 
         world.Do("wait 3");
         Die(world);
@@ -164,11 +166,13 @@ public class RunJobTests {
     [Fact]
     public void GameOverKeepsTheBestSubmitsItAndOffersRetryAndMainMenu() {
         using World world = Run();
+        Spawn(world, "Coins/CoinLine", 25);
         world.Do("wait 2");
         int best = Distance(Die(world));
         string over = world.Do("tap 512 214", "wait 1", "show");
         Assert.Contains("[GameCenter] SubmitScore " + best + " leaderboard-distance", over);
         Assert.Contains("label \"" + best + "m\" at (512, 574)", over);
+        Assert.Contains("label \"" + best + "m\" at (512, 484)", over);
         Assert.Equal(best, (int)((dynamic)World.Member(world.Get("Main", "Instance"), "Profile")).Dictionary["bd"]);
         Assert.Contains("ShowLeaderboard leaderboard-distance: 1. Player " + best, world.Do("tap 242 384"));
 
@@ -176,6 +180,7 @@ public class RunJobTests {
         Assert.Contains("Current Submarine is Kiwitiki", retry);
         Assert.Equal(3, World.Count(retry, "sprite hearth.png"));
         Assert.True(Distance(retry) < 30);
+        Assert.Contains("label \"0\" at (944, 648)", retry);
         Die(world);
         string menu = world.Do("tap 512 214", "wait 1", "tap 362 204", "wait 0.5", "show");
         Assert.Contains("label \"SELECT YOUR SUBMARINE\"", menu);

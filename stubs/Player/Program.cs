@@ -86,7 +86,12 @@ internal static class Commands {
                 Input.SetTouches();
                 break;
             case "key":
-                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                KeyCode key;
+                if (!Enum.TryParse(words[1], true, out key)) {
+                    System.Console.WriteLine("Unknown key: " + words[1]);
+                    break;
+                }
+                Input.PressKey(key);
                 Engine.Frame();
                 break;
             case "show":
