@@ -156,6 +156,8 @@ public class Data
 				
 				//split the items by comma
 				string[] tokens = tsv?line.Split(separatorstsv):line.Split(separators);
+				if (tokens.Length < keys.Length)
+					continue;
 				
 				//split the line by comma, and put the values to the hashtable
 				for (int p = 0; p < keys.Length; ++p)

@@ -40,7 +40,11 @@ public class IAP : MonoBehaviour {
     }
 
     void OnDestroy() {
-
+        Unibiller.onBillerReady -= onBillerReady;
+        Unibiller.onTransactionsRestored -= onTransactionsRestored;
+        Unibiller.onPurchaseCancelled -= onCancelled;
+        Unibiller.onPurchaseFailed -= onFailed;
+        Unibiller.onPurchaseCompleteEvent -= onPurchased;
     }
 
     void onBillerReady(UnibillState state) {

@@ -40,6 +40,7 @@ public class MusicManager : MonoBehaviour {
 			{
 				gameObject.audio.Play();
 				gameObject.audio.volume = _volume;
+				AudioListener.volume = _volume;
 			}
 		}
 	}
@@ -148,7 +149,7 @@ public class MusicManager : MonoBehaviour {
 
 	public void FadeStopMusic()
 	{
-		// The fade goes to 0 over 2 seconds, then StopMusic clears the current clip so the next
+		// The fade goes to 0 over 2 seconds, then StopMusic unloads the current clip so the next
 		// PlayMusic reloads it.
 		iTween.AudioTo(gameObject,iTween.Hash("volume",0,
 		                                      "oncomplete","StopMusic",
@@ -158,6 +159,8 @@ public class MusicManager : MonoBehaviour {
 	public void StopMusic()
 	{
 		gameObject.audio.Stop();
+		if(_currentMusicClip != null)
+			Resources.UnloadAsset(_currentMusicClip);
 		_currentMusicClip = null;
 		_currentMusicPath = string.Empty;
 	}

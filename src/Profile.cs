@@ -322,7 +322,7 @@ public class Profile
 				reader.Close();
 			}
 			ConsoleLog.Log("FriendCache : "+inputdata);
-			friends = MiniJsonExtensions.dictionaryFromJson(inputdata);
+			friends = MiniJsonExtensions.dictionaryFromJson(inputdata) ?? new Dictionary<string, object>();
 		}
 		catch(Exception)
 		{
@@ -438,7 +438,7 @@ public class Profile
 				{
 					messagesreceived.Clear();
 					Dictionary<string, object> dico2 = jsonobject as Dictionary<string, object>;
-					List<object> msgs = dico2["messages"] as List<object>;
+					List<object> msgs = dico2.GetFieldValue<List<object>>("messages") ?? new List<object>();
 					foreach(object item in msgs)
 					{
 						Dictionary<string, object> item_ = item as Dictionary<string, object>;

@@ -32,7 +32,8 @@ public class SystemRuleTests {
         Assert.Equal(new[] { "Kiwitiki" }, subs.Keys);
         Assert.Equal(new Dictionary<string, object> { ["Life"] = 4, ["Name"] = "B" }, subs["Kiwitiki"]);
 
-        List<object> list = (List<object>)world.Call("Data", "loadcsv", "name;n\nx,5\ny\tz", "t", false);
+        List<object> list = (List<object>)world.Call("Data", "loadcsv", "name;n\nx,5\ny\tz\nshort\n", "t", false);
+        Assert.Equal(2, list.Count);
         Assert.Equal(new Dictionary<string, object> { ["name"] = "x", ["n"] = 5 }, list[0]);
         Assert.Equal(new Dictionary<string, object> { ["name"] = "y", ["n"] = "z" }, list[1]);
     }
@@ -139,9 +140,10 @@ public class SystemRuleTests {
         using (World world = new World(dir)) {
             Assert.Equal("yes", world.Profile["kept"]);
         }
-        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"strings\":{\"profile\":\"{broken\"}}");
+        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"strings\":{\"profile\":\"{broken\",\"friendcache\":\"{broken\"}}");
         using (World world = new World(dir)) {
             Assert.Contains("CreateDefaultProfile", world.All);
+            Assert.NotNull(World.Member(World.Member(world.Get("Main", "Instance"), "Profile"), "Friends"));
             Assert.False(world.Profile.ContainsKey("bd"));
             Assert.Equal("localuser", world.Profile["user"]);
         }
