@@ -3,16 +3,16 @@ using UnityEngine;
 public class CoinComponent : MonoBehaviour
 {
     /// <summary>
-    /// Subscribes in Start, so a CollisionComponent must be on this object by then.
+    /// Subscribes in OnEnable, so a CollisionComponent must be on this object by then.
     /// </summary>
-    private void Start()
+    private void OnEnable()
     {
         CollisionComponent component = gameObject.GetComponent<CollisionComponent>();
         component.OnCollisionEnter += OnCollision;
         
     }
 
-    private void Disable()
+    private void OnDisable()
     {
         CollisionComponent component = gameObject.GetComponent<CollisionComponent>();
         component.OnCollisionEnter -= OnCollision;

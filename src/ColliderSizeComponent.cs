@@ -3,8 +3,8 @@ using UnityEngine;
 public class ColliderSizeComponent : MonoBehaviour
 {
     /// <summary>
-    /// Grows whichever 2D colliders exist by SpriteScale cast to int, e.g. a scale of 2 doubles the
-    /// radius and size.
+    /// Grows whichever 2D colliders exist by SpriteScale, e.g. a scale of 2 doubles the radius and
+    /// size.
     /// </summary>
     private void Awake()
     {
@@ -12,14 +12,14 @@ public class ColliderSizeComponent : MonoBehaviour
 
         if (circleCollider != null)
         {
-            circleCollider.radius *= (int)Main.Instance.SpriteScale;
+            circleCollider.radius *= Main.Instance.SpriteScale;
         }
 
         var boxCollider = gameObject.GetComponent<BoxCollider2D>();
 
         if (boxCollider != null)
         {
-            boxCollider.size *= (int)Main.Instance.SpriteScale;
+            boxCollider.size *= Main.Instance.SpriteScale;
         }
     }
 }

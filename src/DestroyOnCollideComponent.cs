@@ -2,14 +2,14 @@ using UnityEngine;
 
 public class DestroyOnCollideComponent : MonoBehaviour
 {
-    private void Start()
+    private void OnEnable()
     {
         CollisionComponent component = gameObject.GetComponent<CollisionComponent>();
         component.OnCollisionEnter += OnCollision;
         
     }
 
-    private void Disable()
+    private void OnDisable()
     {
         CollisionComponent component = gameObject.GetComponent<CollisionComponent>();
         component.OnCollisionEnter -= OnCollision;

@@ -24,9 +24,9 @@ public class ExplodeOnDestroyComponent : MonoBehaviour
 			Vector2 explosionvector = (Vector2)((a.position) - (this.transform.position));
 			float particledistance = explosionvector.sqrMagnitude;
 
-			// Squared distance is compared to the squared radius times SpriteScale. With radius
-			// 200 and scale 2, the reach is about 283 units, not 400.
-			if (particledistance <= (explosionradius * explosionradius) * Main.Instance.SpriteScale) 
+			// Squared distance is compared to the squared radius scaled by SpriteScale. With radius
+			// 200 and scale 2, the reach is 400 units.
+			if (particledistance <= (explosionradius * explosionradius) * Main.Instance.SpriteScale * Main.Instance.SpriteScale) 
 			{
 				// particles should travel with 500 units per second
 				float delay = (0.4f * Mathf.Sqrt(particledistance))/200;
@@ -37,6 +37,9 @@ public class ExplodeOnDestroyComponent : MonoBehaviour
 				// callback captures its own explogo.
 				EventManager.Instance.InvokeInTime(delay, () =>
 				{
+					// Another explosion may have destroyed it already.
+					if (explogo == null)
+						return;
 					// Unity defers Destroy to the end of the frame, so explogo's position is still
 					// readable below.
 					Object.Destroy(explogo);

@@ -77,6 +77,15 @@ public class FAnimatedSpriteComponent : MonoBehaviour, ISpriteContainer
         this.container.isVisible = true;
     }
 
+    public void OnEnable()
+    {
+        // Puts back what OnDisable took away.
+        if (this.sprite != null)
+            this.container.AddChildAtIndex(this.sprite, 0);
+        if(this.parent != null)
+            this.parent.AddChild(this.container);
+    }
+
     public void OnDisable()
     {
         if (this.sprite != null)

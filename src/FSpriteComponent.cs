@@ -81,6 +81,14 @@ public class FSpriteComponent : MonoBehaviour, ISpriteContainer
         this.container.isVisible = true;
     }
 
+    public void OnEnable()
+    {
+        // Puts back what OnDisable took away.
+        this.container.AddChild(this.sprite);
+        if (this.parent != null)
+            this.parent.AddChild(this.container);
+    }
+
     public void OnDisable()
     {
         this.container.RemoveChild(this.sprite);
@@ -122,12 +130,15 @@ public class FSpriteComponent : MonoBehaviour, ISpriteContainer
         // iTween.Stop ends every tween on this object, including a running rotate animation.
         iTween.Stop(gameObject);
         container.scale = 1.0f;
+        sprite.scale = 1.0f;
+        if (shadowsprite != null)
+            shadowsprite.scale = 1.0f;
         sprite.y = height;
     }
 
     public void StartRotateAnim(float delay)
     {
-        // Tweens the transform's rotation, and updaterotateanim copies its y component into the
+        // Tweens the transform's rotation, and updaterotateanim copies its y angle into the
         // sprite.
         iTween.RotateBy(gameObject,
             iTween.Hash(
@@ -156,7 +167,7 @@ public class FSpriteComponent : MonoBehaviour, ISpriteContainer
 
     protected void updaterotateanim()
     {
-        sprite.rotation = gameObject.transform.localRotation.y;
+        sprite.rotation = gameObject.transform.localRotation.eulerAngles.y;
     }
 
     private void UpdateHeight(float h)

@@ -8,6 +8,7 @@ public class FSpriteContainerComponent : MonoBehaviour, ISpriteContainer
 {
 	protected FContainer parent;
 	protected FContainer container= new FContainer();
+	protected FContainer disabledfrom;
 	
 	public FSpriteContainerComponent ()
 	{
@@ -70,8 +71,16 @@ public class FSpriteContainerComponent : MonoBehaviour, ISpriteContainer
 		container.isVisible = true;
 	}
 
+	protected void OnEnable()
+	{
+		// Back into the container that OnDisable took it from.
+		if(disabledfrom != null)
+			disabledfrom.AddChild(container);
+	}
+
 	public void OnDisable()
 	{
+		disabledfrom = container.container;
 		container.RemoveFromContainer();
 	}
 

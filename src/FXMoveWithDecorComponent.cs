@@ -1,13 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Recomputes position from the start point and elapsed time instead of adding per frame, so it
-/// cannot drift.
+/// Recomputes position from the start point and the distance covered at each frame's speed, so it
+/// keeps pace with the decor when the speed changes.
 /// </summary>
 public class FXMoveWithDecorComponent : MonoBehaviour
 {
     protected GamePage gamepage;
-    protected float time = 0;
+    protected float distance = 0;
     protected Vector3 initialpos = new Vector2();
 
     public FXMoveWithDecorComponent()
@@ -26,9 +26,7 @@ public class FXMoveWithDecorComponent : MonoBehaviour
 
     protected void Update()
     {
-        time += Time.smoothDeltaTime;
-        // Uses the current speed times total time, so a speed change also rescales the distance
-        // already covered.
-        gameObject.transform.position = initialpos + new Vector3(-gamepage.CurrentSpeed * time, 0, 0);
+        distance += gamepage.CurrentSpeed * Time.smoothDeltaTime;
+        gameObject.transform.position = initialpos + new Vector3(-distance, 0, 0);
     }
 }

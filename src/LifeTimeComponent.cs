@@ -4,7 +4,7 @@ public class LifeTimeComponent : MonoBehaviour
 {
     public float lifetime = 10.0f;
 
-    protected void Start()
+    protected void OnEnable()
     {
         EventManager.Instance.StepLogic += OnStepLogic;
     }

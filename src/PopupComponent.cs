@@ -111,6 +111,7 @@ public class PopupComponent:PageComponent,FSingleTouchableInterface,FCapturedTou
 	{
 		iTween.Stop(gameObject);
 		page.RemoveAllChildren();
+		page.RemoveFromContainer();
 		Futile.touchManager.RemoveSingleTouchTarget(this);
 
 		// Close destroys this component too, so a closed popup cannot be shown again.

@@ -49,8 +49,7 @@ public class ScoreTextComponent : MonoBehaviour, ISpriteContainer
 
 	protected void Start()
 	{
-		// The scale is cast to int before multiplying, so a scale of 1.5 gives size 32, not 48.
-		label = new FDFontLabel ("VAGRoundedBT", score, 32*(int)Main.Instance.SpriteScale);
+		label = new FDFontLabel ("VAGRoundedBT", score, 32*Main.Instance.SpriteScale);
 		label.color = Color.white;
 		label.anchorX = (0.5f);
 		label.anchorY = (0.0f);

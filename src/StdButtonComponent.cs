@@ -19,6 +19,7 @@ public class StdButtonComponent : MonoBehaviour
     public bool sliced;
 
     protected StdButton btn;
+    protected FContainer disabledfrom;
 
     public StdButton Btn
     {
@@ -43,10 +44,20 @@ public class StdButtonComponent : MonoBehaviour
         UpdatePosition();
     }
 
+    public void OnEnable()
+    {
+        // Back into the container that OnDisable took it from.
+        if (disabledfrom != null)
+            disabledfrom.AddChild(btn);
+    }
+
     public void OnDisable()
     {
         if (btn != null)
+        {
+            disabledfrom = btn.container;
             btn.RemoveFromContainer();
+        }
     }
 
     void Update()

@@ -46,6 +46,7 @@ public class SubmarineComponent : MonoBehaviour
     {
         CollisionComponent collisionComp = gameObject.GetComponent<CollisionComponent>();
         collisionComp.OnCollisionEnter -= OnCollision;
+        EventManager.Instance.StepLogic -= UpdateHit;
 
         bubblesContainer.RemoveAllChildren();
         Object.Destroy(bubbles);

@@ -11,7 +11,7 @@ public class ToucheableComponent : MonoBehaviour, FSingleTouchableInterface, FCa
 
     public event SimpleDelegate OnTouch;
 
-	public void Start()
+	public void OnEnable()
 	{
 		Futile.touchManager.AddSingleTouchTarget(this);
 	}

@@ -85,6 +85,21 @@ namespace UnityEngine {
             return new Quaternion((float)(cy * sx * cz + sy * cx * sz), (float)(sy * cx * cz - cy * sx * sz),
                 (float)(cy * cx * sz - sy * sx * cz), (float)(cy * cx * cz + sy * sx * sz));
         }
+
+        // The angles Euler would take to give this rotation, each in degrees from 0 to 360.
+        public Vector3 eulerAngles {
+            get {
+                double ax = System.Math.Asin(System.Math.Clamp(2.0 * (w * x - y * z), -1, 1));
+                double ay = System.Math.Atan2(2.0 * (w * y + x * z), 1 - 2.0 * (x * x + y * y));
+                double az = System.Math.Atan2(2.0 * (w * z + x * y), 1 - 2.0 * (x * x + z * z));
+                return new Vector3(Degrees(ax), Degrees(ay), Degrees(az));
+            }
+        }
+
+        static float Degrees(double radians) {
+            double d = radians * 180 / System.Math.PI;
+            return (float)(d < 0 ? d + 360 : d);
+        }
     }
 
     public struct Color {
