@@ -45,28 +45,28 @@ public class Console
 
     public void HandleKeyEvent()
 	{
-		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha1))
+		// A key with no command of its number does nothing.
+		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha1) && commandlist.Count > 0)
 		{
-			// Indexing assumes at least as many commands as the key pressed; fewer throws.
 			commandlist[0].Command();
 			Instance.Close();
 		}
-		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha2))
+		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha2) && commandlist.Count > 1)
 		{
 			commandlist[1].Command();
 			Instance.Close();
 		}
-		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha3))
+		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha3) && commandlist.Count > 2)
 		{
 			commandlist[2].Command();
 			Instance.Close();
 		}
-		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha4))
+		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha4) && commandlist.Count > 3)
 		{
 			commandlist[3].Command();
 			Instance.Close();
 		}
-		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha5))
+		if(UnityEngine.Input.GetKeyDown(KeyCode.Alpha5) && commandlist.Count > 4)
 		{
 			commandlist[4].Command();
 			Instance.Close();

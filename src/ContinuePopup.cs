@@ -50,7 +50,7 @@ public class ContinuePopup : MonoBehaviour, FSingleTouchableInterface, FCaptured
         FSliceSprite blackoverlay = new StdSlice("sliceblackoverlay.png", 700 - 40, 130 , 50);
         blackoverlay.alpha = 0.1f;
         // Positions are authored for a base resolution and multiplied by SpriteScale; font sizes
-        // below cast FontScale to int, so a fractional FontScale is truncated first.
+        // below by FontScale.
         blackoverlay.y = 170 * Main.Instance.SpriteScale;;
         popupcontainer.AddChild(blackoverlay);
 
@@ -70,17 +70,17 @@ public class ContinuePopup : MonoBehaviour, FSingleTouchableInterface, FCaptured
         popupcontainer.AddChild(rightdecal);
 
 
-        labelscore = new FDFontLabel("LuckiestGuy", "0", 54 * (int)Main.Instance.FontScale);;
+        labelscore = new FDFontLabel("LuckiestGuy", "0", 54 * Main.Instance.FontScale);;
         labelscore.color = Color.black;
         labelscore.SetPosition(0,200 * Main.Instance.SpriteScale);
         popupcontainer.AddChild(labelscore);
 
-        FDFontLabel labelbest = new FDFontLabel("LuckiestGuy", Language.Get("BEST"), 24 * (int)Main.Instance.FontScale);;
+        FDFontLabel labelbest = new FDFontLabel("LuckiestGuy", Language.Get("BEST"), 24 * Main.Instance.FontScale);;
         labelbest.color = (Color) ColorTools.ColorFromHexa(0x403c3f);
         labelbest.SetPosition(0 * Main.Instance.SpriteScale,160 * Main.Instance.SpriteScale);
         popupcontainer.AddChild(labelbest);
 
-		labelbestscore = new FDFontLabel("LuckiestGuy", "0", 32 * (int)Main.Instance.FontScale);;
+		labelbestscore = new FDFontLabel("LuckiestGuy", "0", 32 * Main.Instance.FontScale);;
         labelbestscore.color = (Color) ColorTools.ColorFromHexa(0x403c3f);
         labelbestscore.SetPosition(0 * Main.Instance.SpriteScale,130 * Main.Instance.SpriteScale);
         popupcontainer.AddChild(labelbestscore);

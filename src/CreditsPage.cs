@@ -12,7 +12,7 @@ public class CreditsPage : PopupComponent
 
 		FContainer container = Popup.GetSpriteContainer();
 		
-		FDFontLabel title = new FDFontLabel("LuckiestGuy", Language.Get("Credits"),40 * (int)Main.Instance.FontScale);
+		FDFontLabel title = new FDFontLabel("LuckiestGuy", Language.Get("Credits"),40 * Main.Instance.FontScale);
 		title.color = Color.black;
 		title.SetPosition(0,250 * Main.Instance.SpriteScale);
 		container.AddChild(title);
@@ -31,13 +31,13 @@ public class CreditsPage : PopupComponent
 	    // black style tag.
 	    string mentionAttribution = "Music<br/><br/>\"Run Amok\" Kevin MacLeod (incompetech.com)<br/><br/>Licensed under Creative Commons: By Attribution 3.0<br/>http://creativecommons.org/licenses/by/3.0/";
 
-	    FPseudoHtmlText mentionAttributionText =  new FPseudoHtmlText("LuckiestGuy",20 * (int)Main.Instance.FontScale,"<style text-color='#000000'>"+mentionAttribution+"</style>", new FTextParams(), 700 * Main.Instance.SpriteScale, PseudoHtmlTextAlign.Left);
+	    FPseudoHtmlText mentionAttributionText =  new FPseudoHtmlText("LuckiestGuy",(int)(20 * Main.Instance.FontScale),"<style text-color='#000000'>"+mentionAttribution+"</style>", new FTextParams(), 700 * Main.Instance.SpriteScale, PseudoHtmlTextAlign.Left);
 	    mentionAttributionText.x = 0f;
 	    mentionAttributionText.y = -50 * Main.Instance.SpriteScale;
 	    container.AddChild(mentionAttributionText);
 
 
-	    FDFontLabel footer = new FDFontLabel("LuckiestGuy", "©2014 Nimbus Studio + Telleza",20 * (int)Main.Instance.FontScale);
+	    FDFontLabel footer = new FDFontLabel("LuckiestGuy", "©2014 Nimbus Studio + Telleza",20 * Main.Instance.FontScale);
 		footer.color = Color.black;
 		footer.SetPosition(0,-250 * Main.Instance.SpriteScale);
 		container.AddChild(footer);

@@ -120,7 +120,7 @@ class EntityFactory
 	    btn.btnnormal = btnnormal;
 	    btn.btnclicked = btnclicked;
 	    btn.fontName = fontName;
-	    btn.color = color;
+	    btn.color = fontcolor;
 	    btn.fontSize = fontSize;
 		btn.sliced = sliced;
 		btn.Create();

@@ -80,19 +80,17 @@ public class GameOverPopup : MonoBehaviour, FSingleTouchableInterface, FCaptured
                 decal2.scale = 0.7f;
                 popupcontainer.AddChild (decal2);
 
-		// FontScale is cast to int before multiplying, so a fractional scale is truncated; a scale
-		// of 1.5 gives a size of 54, not 81.
-		labelscore = new FDFontLabel("LuckiestGuy", "0", 54 * (int)Main.Instance.FontScale);
+		labelscore = new FDFontLabel("LuckiestGuy", "0", 54 * Main.Instance.FontScale);
                 labelscore.color = ColorTools.ColorFromHexa (0x403c3f);
 		labelscore.SetPosition (0, 190 * Main.Instance.SpriteScale);
                 popupcontainer.AddChild (labelscore);
 
-                FDFontLabel bestlabel = new FDFontLabel ("LuckiestGuy", Language.Get ("BEST"), 24*(int)Main.Instance.FontScale);
+                FDFontLabel bestlabel = new FDFontLabel ("LuckiestGuy", Language.Get ("BEST"), 24*Main.Instance.FontScale);
                 bestlabel.color = ColorTools.ColorFromHexa (0x403c3f);
                 bestlabel.SetPosition (0 * Main.Instance.SpriteScale, 130 * Main.Instance.SpriteScale);
                 popupcontainer.AddChild (bestlabel);
 
-                labelbestscore = new FDFontLabel ("LuckiestGuy", "0", 32 * (int)Main.Instance.FontScale);
+                labelbestscore = new FDFontLabel ("LuckiestGuy", "0", 32 * Main.Instance.FontScale);
                 labelbestscore.color = ColorTools.ColorFromHexa (0x403c3f);
                 labelbestscore.SetPosition (0 * Main.Instance.SpriteScale, 100 * Main.Instance.SpriteScale);
                 popupcontainer.AddChild (labelbestscore);

@@ -51,9 +51,6 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 
     public GamePage()
     {
-        // Runs the setter with the field's default value so that the speeds and limits are filled
-        // in before Awake uses lowerlimit and closelayerspeed.
-        CurrentSubmarine = currentSubmarine;
         coin_patterns.Add("Coins/CoinLine", 1);
         coin_patterns.Add("Coins/CoinCross", 1);
         coin_patterns.Add("Coins/CoinHearth", 1);
@@ -225,6 +222,9 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 	
 	public void Awake()
 	{
+        // Runs the setter with the field's default value so that the speeds and limits are filled
+        // in before they are used below; PlayerPrefs may not be read in a constructor.
+        CurrentSubmarine = currentSubmarine;
         healthgo = gameObject.CreateChild("healthgo");
         // The layout is built around a 768-unit-high design with 384 at its centre. The offset
         // recentres backgrounds on taller or shorter screens.
@@ -449,7 +449,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
         // heart gets the bump.
         UpdateHealth(healthmax);
         ConsoleLog.Log("Current Submarine is " + currentSubmarine.ToString() + " with Speed=" + speed.ToString()+" Bombs="+currentbombtype.ToString());
-        submarine = EntityFactory.CreateSubmarine(objects, currentSubmarine.ToString(), new Vector2(150 * Main.Instance.SpriteScale, Futile.screen.halfHeight),healthmax,size*(int)Main.Instance.SpriteScale);
+        submarine = EntityFactory.CreateSubmarine(objects, currentSubmarine.ToString(), new Vector2(150 * Main.Instance.SpriteScale, Futile.screen.halfHeight),healthmax,(int)(size*Main.Instance.SpriteScale));
         submarinesprite = submarine.GetComponent<FSpriteComponent>().Sprite;
 
 		EventManager.Instance.StepLogic += StepLogic;
@@ -477,6 +477,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 
 		EventManager.Instance.OnPlayerDie -= OnPlayerDie;
 		EventManager.Instance.StepLogic -= StepLogic;
+		Futile.touchManager.RemoveMultiTouchTarget(this);
 		Destroy(submarine);
 	}
 	private void OnPlayerDie()

@@ -61,8 +61,8 @@ public class LanguagePage : PageComponent {
         languages.Add(LanguageCode.PT.ToString(), "Português");
         languages.Add(LanguageCode.IT.ToString(), "Italiano");
         languages.Add(LanguageCode.RU.ToString(), "Русский");
-        languages.Add(LanguageCode.ZH.ToString(), "中國傳統");
-        languages.Add(LanguageCode.ZH_TW.ToString(), "简体中国");
+        languages.Add(LanguageCode.ZH.ToString(), "简体中国");
+        languages.Add(LanguageCode.ZH_TW.ToString(), "中國傳統");
         languages.Add(LanguageCode.JA.ToString(), "日本の");
 
 

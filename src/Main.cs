@@ -447,8 +447,9 @@ public class Main : MonoBehaviour, ISpriteContainer, FMultiTouchableInterface {
 
                     timer = 0f;
 
-                    // currentPage only changes when the slide finishes. A second SlideX started
-                    // before then would attach the handler twice.
+                    // currentPage only changes when the slide finishes. Removing before adding keeps
+                    // one handler if a second SlideX starts before then.
+                    EventManager.Instance.Update -= GoToPageUpdate;
                     EventManager.Instance.Update += GoToPageUpdate;
                     break;
             }
@@ -647,11 +648,11 @@ public class Main : MonoBehaviour, ISpriteContainer, FMultiTouchableInterface {
         // On Update
         EventManager.Instance.DoUpdate(dt);
 
-        // Update runs even while paused. Step logic is skipped then, and otherwise it is scaled by
-        // the time scale.
+        // Update runs even while paused. Step logic is skipped then, and otherwise it takes dt,
+        // which the time scale already scales.
         if (!Paused) {
             // On StepLogic
-            EventManager.Instance.DoStepLogic(Time.timeScale * dt);
+            EventManager.Instance.DoStepLogic(dt);
         }
     }
 }

@@ -96,7 +96,7 @@ public class MainMenuPage : PageComponent {
 		buttons.transform.position = new Vector2(Futile.screen.halfWidth,Futile.screen.halfHeight-35f*Main.Instance.SpriteScale);
 		AddChild(buttonscontainer);
 		
-		FDFontLabel selectlabel = new FDFontLabel("LuckiestGuy",Language.Get("SELECT YOUR SUBMARINE"),40*(int)Main.Instance.FontScale);
+		FDFontLabel selectlabel = new FDFontLabel("LuckiestGuy",Language.Get("SELECT YOUR SUBMARINE"),40*Main.Instance.FontScale);
 		selectlabel.color = new Color(0f,0f,0f,0.75f);
 		selectlabel.SetPosition(Futile.screen.halfWidth,Futile.screen.height-40*Main.Instance.SpriteScale);
 		AddChild(selectlabel);
@@ -154,7 +154,7 @@ public class MainMenuPage : PageComponent {
 				{
 					UnlockSubmarine(subtype);
 				}
-			},string.Empty,"btnSubmarine.png","btnSubmarine.png","LuckiestGuy",btncolors[i],Color.white,32*(int)Main.Instance.FontScale,false,250f,100f);
+			},string.Empty,"btnSubmarine.png","btnSubmarine.png","LuckiestGuy",btncolors[i],Color.white,(int)(32*Main.Instance.FontScale),false,250f,100f);
 			
 			listbuttons.Add(btn);
 			
@@ -165,7 +165,7 @@ public class MainMenuPage : PageComponent {
 			whiteover.y = elt.sourceSize.y*0.2f;
 			stdbtn.Btn.AddChild(whiteover);
 			
-			FDFontLabel lblsub = new FDFontLabel("LuckiestGuy",subtype.ToString(),24*(int)Main.Instance.FontScale);
+			FDFontLabel lblsub = new FDFontLabel("LuckiestGuy",subtype.ToString(),24*Main.Instance.FontScale);
 			lblsub.color = btncolors[i];
 			lblsub.y = (elt.sourceSize.y*0.38f);
 			stdbtn.Btn.AddChild(lblsub);
@@ -194,25 +194,25 @@ public class MainMenuPage : PageComponent {
 			reloadicon.y = -100f*Main.Instance.SpriteScale;
 			stdbtn.Btn.AddChild(reloadicon);
 			
-			FDFontLabel lblLives = new FDFontLabel("LuckiestGuy",Language.Get("LIVES"),18*(int)Main.Instance.FontScale);
+			FDFontLabel lblLives = new FDFontLabel("LuckiestGuy",Language.Get("LIVES"),18*Main.Instance.FontScale);
 			lblLives.x = -75f*Main.Instance.SpriteScale;
 			lblLives.y = -(25*Main.Instance.SpriteScale);
 			lblLives.alignment = FLabelAlignment.Left;
 			stdbtn.Btn.AddChild(lblLives);
 			
-			FDFontLabel lblSpeed = new FDFontLabel("LuckiestGuy",Language.Get("SPEED"),18*(int)Main.Instance.FontScale);
+			FDFontLabel lblSpeed = new FDFontLabel("LuckiestGuy",Language.Get("SPEED"),18*Main.Instance.FontScale);
 			lblSpeed.x = -75f*Main.Instance.SpriteScale;
 			lblSpeed.y = -(50*Main.Instance.SpriteScale);
 			lblSpeed.alignment = FLabelAlignment.Left;
 			stdbtn.Btn.AddChild(lblSpeed);
 			
-			FDFontLabel lblTorpedo = new FDFontLabel("LuckiestGuy",Language.Get("TORPEDO"),18*(int)Main.Instance.FontScale);
+			FDFontLabel lblTorpedo = new FDFontLabel("LuckiestGuy",Language.Get("TORPEDO"),18*Main.Instance.FontScale);
 			lblTorpedo.x = -75f*Main.Instance.SpriteScale;
 			lblTorpedo.y = -(75*Main.Instance.SpriteScale);
 			lblTorpedo.alignment = FLabelAlignment.Left;
 			stdbtn.Btn.AddChild(lblTorpedo);
 			
-			FDFontLabel lblReload = new FDFontLabel("LuckiestGuy",Language.Get("RELOAD"),18*(int)Main.Instance.FontScale);
+			FDFontLabel lblReload = new FDFontLabel("LuckiestGuy",Language.Get("RELOAD"),18*Main.Instance.FontScale);
 			lblReload.x = -75f*Main.Instance.SpriteScale;
 			lblReload.y = -(100*Main.Instance.SpriteScale);
 			lblReload.alignment = FLabelAlignment.Left;
@@ -228,26 +228,26 @@ public class MainMenuPage : PageComponent {
 			int reload = subdata.GetFieldValue("Reload",0);
 			BombType btyp = (BombType)subdata.GetFieldValue("Torpedos",0);
 			
-			FDFontLabel lblsubLives = new FDFontLabel("LuckiestGuy",life.ToString(),18*(int)Main.Instance.FontScale);
+			FDFontLabel lblsubLives = new FDFontLabel("LuckiestGuy",life.ToString(),18*Main.Instance.FontScale);
 			lblsubLives.x = 30f*Main.Instance.SpriteScale;
 			lblsubLives.y = -(25*Main.Instance.SpriteScale);
 			lblsubLives.alignment = FLabelAlignment.Left;
 			stdbtn.Btn.AddChild(lblsubLives);
 			
 			// Speed is stored scaled by 100, so a stored 250 shows as 2.5.
-			FDFontLabel lblsubSpeed = new FDFontLabel("LuckiestGuy",(speed/100f).ToString(),18*(int)Main.Instance.FontScale);
+			FDFontLabel lblsubSpeed = new FDFontLabel("LuckiestGuy",(speed/100f).ToString(),18*Main.Instance.FontScale);
 			lblsubSpeed.x = 30f*Main.Instance.SpriteScale;
 			lblsubSpeed.y = -(50*Main.Instance.SpriteScale);
 			lblsubSpeed.alignment = FLabelAlignment.Left;
 			stdbtn.Btn.AddChild(lblsubSpeed);
 			
-			FDFontLabel lblsubTorpedo = new FDFontLabel("LuckiestGuy",Language.Get(btyp.ToString()),18*(int)Main.Instance.FontScale);
+			FDFontLabel lblsubTorpedo = new FDFontLabel("LuckiestGuy",Language.Get(btyp.ToString()),18*Main.Instance.FontScale);
 			lblsubTorpedo.x = 30f*Main.Instance.SpriteScale;
 			lblsubTorpedo.y = -(75*Main.Instance.SpriteScale);
 			lblsubTorpedo.alignment = FLabelAlignment.Left;
 			stdbtn.Btn.AddChild(lblsubTorpedo);
 			
-			FDFontLabel lblsubReload = new FDFontLabel("LuckiestGuy",reload.ToString(),18*(int)Main.Instance.FontScale);
+			FDFontLabel lblsubReload = new FDFontLabel("LuckiestGuy",reload.ToString(),18*Main.Instance.FontScale);
 			lblsubReload.x = 30f*Main.Instance.SpriteScale;
 			lblsubReload.y = -(100*Main.Instance.SpriteScale);
 			lblsubReload.alignment = FLabelAlignment.Left;
@@ -267,13 +267,13 @@ public class MainMenuPage : PageComponent {
 		},Language.Get("Unlock All"),"sliceunlockgreen.png","sliceunlockgreen.png","LuckiestGuy",Color.white,Color.white,32,true,300f,110f);
 		
 		// Highscore
-		FDFontLabel highscorelabel = new FDFontLabel("LuckiestGuy",Language.Get("HIGHSCORE")+":",24*(int)Main.Instance.FontScale);
+		FDFontLabel highscorelabel = new FDFontLabel("LuckiestGuy",Language.Get("HIGHSCORE")+":",24*Main.Instance.FontScale);
 		highscorelabel.alignment = FLabelAlignment.Left;
 		highscorelabel.color = new Color(0f,0f,0f,0.75f);
 		highscorelabel.SetPosition(btnwidth*0.5f+10*Main.Instance.SpriteScale,-btnheight*0.5f);
 		buttonscontainer.AddChild(highscorelabel);
 		
-		lblhighscore = new FDFontLabel("LuckiestGuy",string.Empty,24*(int)Main.Instance.FontScale);
+		lblhighscore = new FDFontLabel("LuckiestGuy",string.Empty,24*Main.Instance.FontScale);
 		lblhighscore.alignment = FLabelAlignment.Right;
 		lblhighscore.color = new Color(0f,0f,0f,0.75f);
 		lblhighscore.SetPosition(btnwidth*1.5f-10*Main.Instance.SpriteScale,-btnheight*0.5f);

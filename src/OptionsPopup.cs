@@ -58,20 +58,20 @@ public class OptionsPopup:PageComponent
 		container.AddChild(clouddecalleft);
 
 		// The font scale is cast to int before multiplying, so a scale of 1.5 gives 44, not 66.
-		FDFontLabel popuptitle = new FDFontLabel("LuckiestGuy",Language.Get("Options"),44*(int)Main.Instance.FontScale);
+		FDFontLabel popuptitle = new FDFontLabel("LuckiestGuy",Language.Get("Options"),44*Main.Instance.FontScale);
 		popuptitle.color = Color.black;
 		popuptitle.SetPosition(0f, 250f*Main.Instance.SpriteScale);
 
 		container.AddChild(popuptitle);
 
-		FDFontLabel optionsound = new FDFontLabel("LuckiestGuy",Language.Get("Music + Sound FX"),32*(int)Main.Instance.FontScale);
+		FDFontLabel optionsound = new FDFontLabel("LuckiestGuy",Language.Get("Music + Sound FX"),32*Main.Instance.FontScale);
 		optionsound.color = Color.black;
 		optionsound.alignment = FLabelAlignment.Left;
 		optionsound.SetPosition(-150f*Main.Instance.SpriteScale, 150f*Main.Instance.SpriteScale);
 
 		container.AddChild(optionsound);
 
-		FDFontLabel optionnotif = new FDFontLabel("LuckiestGuy",Language.Get("Notifications"),32*(int)Main.Instance.FontScale);
+		FDFontLabel optionnotif = new FDFontLabel("LuckiestGuy",Language.Get("Notifications"),32*Main.Instance.FontScale);
 		optionnotif.color = Color.black;
 		optionnotif.alignment = FLabelAlignment.Left;
 		optionnotif.SetPosition(-150f*Main.Instance.SpriteScale, 100f*Main.Instance.SpriteScale);
@@ -152,7 +152,7 @@ public class OptionsPopup:PageComponent
 
 		string musiccredit = "Music<br/><br/>\"Run Amok\" Kevin MacLeod (incompetech.com)<br/><br/>Licensed under Creative Commons: By Attribution 3.0<br/>http://creativecommons.org/licenses/by/3.0/";
 
-		FPseudoHtmlText creditstext = new FPseudoHtmlText("LuckiestGuy",20*(int)Main.Instance.FontScale,"<style text-color='#000000'>"+musiccredit+"</style>",new FTextParams(),700f*Main.Instance.SpriteScale,PseudoHtmlTextAlign.Center);
+		FPseudoHtmlText creditstext = new FPseudoHtmlText("LuckiestGuy",(int)(20*Main.Instance.FontScale),"<style text-color='#000000'>"+musiccredit+"</style>",new FTextParams(),700f*Main.Instance.SpriteScale,PseudoHtmlTextAlign.Center);
 
 		creditstext.x = 0f;
 		creditstext.y = -250f*Main.Instance.SpriteScale;

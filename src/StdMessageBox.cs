@@ -38,7 +38,7 @@ public class StdMessageBox:MonoBehaviour,FSingleTouchableInterface,FCapturedTouc
 		popupcontainer.AddChild(background);
 
 		// The wrap width of 500 is not scaled, unlike the 600-wide background.
-		text = new FPseudoHtmlText("LuckiestGuy",32*(int)Main.Instance.FontScale,"",new FTextParams(),500f,PseudoHtmlTextAlign.Center);
+		text = new FPseudoHtmlText("LuckiestGuy",(int)(32*Main.Instance.FontScale),"",new FTextParams(),500f,PseudoHtmlTextAlign.Center);
 
 		text.x = 0f;
 		text.y = 50*Main.Instance.SpriteScale;

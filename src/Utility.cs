@@ -164,23 +164,23 @@ public class ShuffleBag<T>
 
 public class StdButton : FButton
 {
-	public StdButton(string txt, bool sliced = true) : this(250 * Main.Instance.SpriteScale,100* Main.Instance.SpriteScale,"slicebtngrey.png", "slicebtngrey.png", "slicebtngrey.png",  "Click", 50 * (int)Main.Instance.SpriteScale, sliced)
+	public StdButton(string txt, bool sliced = true) : this(250 * Main.Instance.SpriteScale,100* Main.Instance.SpriteScale,"slicebtngrey.png", "slicebtngrey.png", "slicebtngrey.png",  "Click", (int)(50 * Main.Instance.SpriteScale), sliced)
 	{
 		AddLabel("LuckiestGuy", txt.ToUpper(), Color.black);
 	}
-	public StdButton(string txt, string btnnormal, string btnclicked, string fontName, Color color, int fontSize = 32, bool sliced = true) : this(250 * Main.Instance.SpriteScale,100* Main.Instance.SpriteScale,btnnormal, btnclicked, btnclicked,  "Click", 50 * (int)Main.Instance.SpriteScale, sliced)
+	public StdButton(string txt, string btnnormal, string btnclicked, string fontName, Color color, int fontSize = 32, bool sliced = true) : this(250 * Main.Instance.SpriteScale,100* Main.Instance.SpriteScale,btnnormal, btnclicked, btnclicked,  "Click", (int)(50 * Main.Instance.SpriteScale), sliced)
 	{
 		AddLabel(fontName, txt.ToUpper(), color, fontSize);
 	}
-	public StdButton(float width, float height, string txt, string btnnormal, string btnclicked, string fontName, Color color, int fontSize = 32, bool sliced = true) : this(width * Main.Instance.SpriteScale, height* Main.Instance.SpriteScale,btnnormal, btnclicked, btnclicked,  "Click", 50 * (int)Main.Instance.SpriteScale, sliced)
+	public StdButton(float width, float height, string txt, string btnnormal, string btnclicked, string fontName, Color color, int fontSize = 32, bool sliced = true) : this(width * Main.Instance.SpriteScale, height* Main.Instance.SpriteScale,btnnormal, btnclicked, btnclicked,  "Click", (int)(50 * Main.Instance.SpriteScale), sliced)
 	{
 		AddLabel(fontName, txt.ToUpper(), color, fontSize);
 	}
-	public StdButton(float width, float height, string btnnormal, string btnclicked, bool sliced = true) : this(width * Main.Instance.SpriteScale, height * Main.Instance.SpriteScale, btnnormal, btnclicked, btnclicked,  "Click", 50 * (int)Main.Instance.SpriteScale, sliced)
+	public StdButton(float width, float height, string btnnormal, string btnclicked, bool sliced = true) : this(width * Main.Instance.SpriteScale, height * Main.Instance.SpriteScale, btnnormal, btnclicked, btnclicked,  "Click", (int)(50 * Main.Instance.SpriteScale), sliced)
 	{
 	}
 	
-	public StdButton(string btnnormal, string btnclicked) : this(0, 0, btnnormal, btnclicked, btnclicked, "Click", 50 * (int)Main.Instance.SpriteScale, false)
+	public StdButton(string btnnormal, string btnclicked) : this(0, 0, btnnormal, btnclicked, btnclicked, "Click", (int)(50 * Main.Instance.SpriteScale), false)
 	{
 	}
 	

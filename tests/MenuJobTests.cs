@@ -148,6 +148,9 @@ public class MenuJobTests {
         string scales = world.Do("key KeypadPlus", "key KeypadPlus", "key KeypadMinus", "key KeypadMinus",
             "key KeypadMinus", "key KeypadMinus", "key KeypadMinus", "key KeypadMinus");
         Assert.Equal("2 2 1 0.5 0.25 0.125 0.1 0.1", string.Join(" ", Regex.Matches(scales, "Time Scale = (.+)").Select(m => m.Groups[1].Value)));
+
+        using World bare = new World(development: true);
+        Assert.DoesNotContain("Exception", bare.Do("wait 1", "key Q", "key Alpha1", "key Alpha5"));
     }
 
     [Fact]

@@ -199,5 +199,6 @@ public class RunJobTests {
         Assert.DoesNotContain("label \"Pause\"", resumed);
         Assert.True(Distance(resumed) > Distance(paused) + 20);
         Assert.Contains("label \"SELECT YOUR SUBMARINE\"", world.Do("tap 60 708", "wait 0.5", "tap 662 284", "wait 0.5", "show"));
+        Assert.DoesNotContain(Page(world), ((IEnumerable)World.Member(world.Get("Futile", "touchManager"), "_multiTargets")).Cast<object>());
     }
 }
