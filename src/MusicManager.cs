@@ -159,8 +159,7 @@ public class MusicManager : MonoBehaviour {
 	public void StopMusic()
 	{
 		gameObject.audio.Stop();
-		if(_currentMusicClip != null)
-			Resources.UnloadAsset(_currentMusicClip);
+		UnloadMusic();
 		_currentMusicClip = null;
 		_currentMusicPath = string.Empty;
 	}

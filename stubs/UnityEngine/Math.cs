@@ -97,7 +97,7 @@ namespace UnityEngine {
         }
 
         static float Degrees(double radians) {
-            double d = radians * 180 / System.Math.PI;
+            double d = radians * Mathf.Rad2Deg;
             return (float)(d < 0 ? d + 360 : d);
         }
     }
