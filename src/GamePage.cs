@@ -257,8 +257,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 
         var shadow = new FSprite("shadow.png");
         shadow.x = 150 * Main.Instance.SpriteScale;
-        // Uses lowerlimit as computed by the constructor's setter, because Awake runs after
-        // construction.
+        // Uses lowerlimit as computed by the setter at the start of Awake.
         shadow.y = lowerlimit - 20 * Main.Instance.SpriteScale;
         shadow.alpha = 0.25f;
         shadow.scale = 0.5f;

@@ -159,8 +159,8 @@ public class MainMenuPage : PageComponent {
 			listbuttons.Add(btn);
 			
 			StdButtonComponent stdbtn = btn.GetComponent<StdButtonComponent>();
-			// Sizes are divided by SpriteScale because StdSlice presumably scales its own
-			// dimensions; other children here use raw sourceSize.
+			// Sizes are divided by SpriteScale because StdSlice scales its own dimensions by it;
+			// other children here use raw sourceSize.
 			StdSlice whiteover = new StdSlice("slicewhiteoverlay.png",elt.sourceSize.x*0.9f/Main.Instance.SpriteScale,elt.sourceSize.y*0.45f/Main.Instance.SpriteScale,50f);
 			whiteover.y = elt.sourceSize.y*0.2f;
 			stdbtn.Btn.AddChild(whiteover);

@@ -57,7 +57,6 @@ public class OptionsPopup:PageComponent
 		clouddecalleft.Mirror = true;
 		container.AddChild(clouddecalleft);
 
-		// The font scale is cast to int before multiplying, so a scale of 1.5 gives 44, not 66.
 		FDFontLabel popuptitle = new FDFontLabel("LuckiestGuy",Language.Get("Options"),44*Main.Instance.FontScale);
 		popuptitle.color = Color.black;
 		popuptitle.SetPosition(0f, 250f*Main.Instance.SpriteScale);
