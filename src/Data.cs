@@ -147,7 +147,7 @@ public class Data
 		{
 			// Regular design
 			
-			List<object> globalCsv2 = new List<object>();
+			List<object> globalList = new List<object>();
 			for (int l = 1; l < lines.Length; ++l)
 			{
 				//split the line by these token
@@ -171,10 +171,10 @@ public class Data
 				}
 				
 				//put this item to the "global" list
-				globalCsv2.Add((object)(itemData));
+				globalList.Add((object)(itemData));
 			}
 			ConsoleLog.Log("Successfully converted "+destFile);
-			return globalCsv2;
+			return globalList;
 		}
 	}
 
@@ -182,10 +182,10 @@ public class Data
 	{
 		foreach(object item in list)
 		{
-			Dictionary<string, object> item_ = item as Dictionary<string, object>;
-			string field_ = item_[field].ToString();
-			if(field_ == value)
-				return item_;
+			Dictionary<string, object> itemdata = item as Dictionary<string, object>;
+			string fieldvalue = itemdata[field].ToString();
+			if(fieldvalue == value)
+				return itemdata;
 		}
 		return null;
 	}

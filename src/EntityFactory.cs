@@ -126,7 +126,7 @@ class EntityFactory
 		btn.Create();
 		
 	    // The button fires on release, not on press.
-	    btn.Btn.SignalRelease += (FButton)=> {ontouch(); };
+	    btn.Btn.SignalRelease += (button)=> {ontouch(); };
 	    return go;
 	}
 	public static GameObject CreateBomb(GameObject parent, string bombtype, Vector2 pos, Vector2 speeddir)

@@ -63,8 +63,8 @@ public class ExplodeOnDestroyComponent : MonoBehaviour
 		
         // Spans from -10% of the screen size to 100% on each axis, e.g. -100 to 1000 on a screen
         // 1000 wide. Only explosions inside this area get particles, camera shake and sound.
-        Rect notifyy = new Rect(-Futile.screen.width * 0.1f, -Futile.screen.height * 0.1f, Futile.screen.width * 1.1f, Futile.screen.height * 1.1f);
-        if (notifyy.Contains(this.gameObject.transform.position))
+        Rect notifyarea = new Rect(-Futile.screen.width * 0.1f, -Futile.screen.height * 0.1f, Futile.screen.width * 1.1f, Futile.screen.height * 1.1f);
+        if (notifyarea.Contains(this.gameObject.transform.position))
         {
             // UI may not contain particles. So need another one.
             GameObject cfexplosion = EntityFactory.CreateParticles(GameObjectExtensions.GetSpriteContainer(gamepage.Objects), "CFXM_Explosion" + Futile.resourceSuffix, this.gameObject.transform.position);

@@ -65,11 +65,11 @@ public class FAnimatedSpriteComponent : MonoBehaviour, ISpriteContainer
     {
         // Requires a parent transform. Attaches to the parent's container when the parent is an
         // ISpriteContainer.
-        ISpriteContainer temp = this.gameObject.transform.parent.gameObject.GetComponent(typeof(ISpriteContainer)) as ISpriteContainer;
+        ISpriteContainer parentSpritecontainer = this.gameObject.transform.parent.gameObject.GetComponent(typeof(ISpriteContainer)) as ISpriteContainer;
 
-        if (temp != null)
+        if (parentSpritecontainer != null)
         {
-            temp.Container.AddChild(this.container);
+            parentSpritecontainer.Container.AddChild(this.container);
         }
 
         this.container.SetPosition(this.gameObject.transform.position.x, this.gameObject.transform.position.y + this.gameObject.transform.position.z);

@@ -69,11 +69,11 @@ public class FSpriteComponent : MonoBehaviour, ISpriteContainer
 
     public void Start()
     {
-        ISpriteContainer temp = this.gameObject.transform.parent.gameObject.GetComponent(typeof(ISpriteContainer)) as ISpriteContainer;
+        ISpriteContainer parentSpritecontainer = this.gameObject.transform.parent.gameObject.GetComponent(typeof(ISpriteContainer)) as ISpriteContainer;
 
-        if (temp != null)
+        if (parentSpritecontainer != null)
         {
-            temp.Container.AddChild(this.container);
+            parentSpritecontainer.Container.AddChild(this.container);
         }
 
         this.container.SetPosition(this.gameObject.transform.position.x, this.gameObject.transform.position.y + this.gameObject.transform.position.z);

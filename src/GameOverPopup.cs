@@ -130,12 +130,12 @@ public class GameOverPopup : MonoBehaviour, FSingleTouchableInterface, FCaptured
                 Chartboost.didFailToLoadInterstitial += HandledidFailToLoadInterstitial;
         }
 
-        void HandledidFailToLoadInterstitial(CBLocation arg1, CBImpressionError arg2)
+        void HandledidFailToLoadInterstitial(CBLocation location, CBImpressionError error)
         {
-                ConsoleLog.Log ("Chartboost FailToLoadInterstitial Location=" + arg1 + " error:" + arg2);
+                ConsoleLog.Log ("Chartboost FailToLoadInterstitial Location=" + location + " error:" + error);
         }
 
-        void HandledidDisplayInterstitial(CBLocation obj)
+        void HandledidDisplayInterstitial(CBLocation location)
         {
                 ConsoleLog.Log ("Chartboost didDisplayInterstitial");
         }

@@ -124,9 +124,9 @@ public class GamePage : PageComponent, FMultiTouchableInterface
         // default offset of 240 at scale 1, the band is halfHeight plus or minus 240.
         set {
             currentSubmarine = value;
-            var tubulaire = Data.SubDatas[currentSubmarine.ToString()] as Dictionary<string , object>;
-            float speed = tubulaire.GetFieldValue("Speed", 0);
-            reloadtimervalue = tubulaire.GetFieldValue("Reload", 0);
+            var subdata = Data.SubDatas[currentSubmarine.ToString()] as Dictionary<string , object>;
+            float speed = subdata.GetFieldValue("Speed", 0);
+            reloadtimervalue = subdata.GetFieldValue("Reload", 0);
             downspeed = speed / 2;
             upspeed = speed;
             closelayerspeed = PlayerPrefs.GetFloat("closelayerspeed", 300) * Main.Instance.SpriteScale;
@@ -192,7 +192,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
     public void UpdateHealth(int h)
     {
         newhealth = h;
-        foreach(var go in health) go.RemoveFromContainer();
+        foreach(var heart in health) heart.RemoveFromContainer();
         health.Clear();
         for(var i=0;i<healthmax;i++)
         {
@@ -438,12 +438,12 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 		reloadtimer = 0;
 		dead = false;
 		FSoundManager.PlayMusic("MusicLOOP_Run_Amok",FSoundManager.volume,true);
-        var tubulaire = Data.SubDatas[currentSubmarine.ToString()] as Dictionary<string , object>;
-        float speed = tubulaire.GetFieldValue("Speed", 0);
-        healthmax = tubulaire.GetFieldValue("Life", 0);
-        var size = tubulaire.GetFieldValue("Size", 0);
-        currentbombtype = (BombType)tubulaire.GetFieldValue("Torpedos", 0);
-        torpedospeed = tubulaire.GetFieldValue("TorpedoSpeed", 0);
+        var subdata = Data.SubDatas[currentSubmarine.ToString()] as Dictionary<string , object>;
+        float speed = subdata.GetFieldValue("Speed", 0);
+        healthmax = subdata.GetFieldValue("Life", 0);
+        var size = subdata.GetFieldValue("Size", 0);
+        currentbombtype = (BombType)subdata.GetFieldValue("Torpedos", 0);
+        torpedospeed = subdata.GetFieldValue("TorpedoSpeed", 0);
         // Health is drawn from the submarine's Life value before the submarine exists, and every
         // heart gets the bump.
         UpdateHealth(healthmax);
@@ -707,12 +707,12 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 		}
 		
 	}
-	private void dn()
+	private void BackToMainMenu()
 	{
 		DestroyObjects();
 		Main.Instance.GoToPage(Main.Instance.Mainmenupage, PageTransitionType.Immediate);
 	}
-	private void dp()
+	private void Restart()
 	{
 		DestroyObjects();
 		StartGame();

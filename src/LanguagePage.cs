@@ -69,7 +69,7 @@ public class LanguagePage : PageComponent {
         // The close button sits 40 scaled units in from the top-right corner.
         EntityFactory.CreateButtonGameObject(gameObject, new Vector2(Futile.screen.width - 40f * Main.Instance.SpriteScale, Futile.screen.height - 40f * Main.Instance.SpriteScale), OnBtnBack, string.Empty, "btnclose.png", "btnclose.png", "LuckiestGuy", Color.white, Color.black, 24, false, 250, 100);
 
-        int num = 0;
+        int row = 0;
         int posx = -125;
         foreach (string language in Language.GetLanguages()) {
             // Copied for the closure so each button's handler keeps its own code.
@@ -86,14 +86,14 @@ public class LanguagePage : PageComponent {
             };
             // Rows step down by a sixth of the screen height, five per column. The first column is
             // 125 scaled units left of centre and the second 125 to the right.
-            btnlang.SetPosition(Futile.screen.halfWidth + posx * Main.Instance.SpriteScale, Futile.screen.height - (num + 1) * (Futile.screen.height / 6));
+            btnlang.SetPosition(Futile.screen.halfWidth + posx * Main.Instance.SpriteScale, Futile.screen.height - (row + 1) * (Futile.screen.height / 6));
             AddChild(btnlang);
-            num++;
+            row++;
             // After five buttons the column moves right. A third column would reuse that same x
             // and overlap it.
-            if (num == 5) {
+            if (row == 5) {
                 posx = 125;
-                num = 0;
+                row = 0;
             }
         }
     }

@@ -280,10 +280,10 @@ public class Main : MonoBehaviour, ISpriteContainer, FMultiTouchableInterface {
         Futile.stage.AddChild(pagecontainer);
 
         // This is created before the scales below are set, so it uses the default FontScale of 1.
-        FDFontLabel assignedname = new FDFontLabel("arial", "1.0", 15f * Instance.FontScale);
-        assignedname.anchorX = 0f;
-        assignedname.anchorY = 0f;
-        Futile.stage.AddChild(assignedname);
+        FDFontLabel versionlabel = new FDFontLabel("arial", "1.0", 15f * Instance.FontScale);
+        versionlabel.anchorX = 0f;
+        versionlabel.anchorY = 0f;
+        Futile.stage.AddChild(versionlabel);
         ishd = (Futile.resourceSuffix == "-hd");
 
         // HD assets are twice the size. With an orthographic size of 768 the view spans 1536 units

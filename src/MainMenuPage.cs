@@ -106,8 +106,8 @@ public class MainMenuPage : PageComponent {
 		// Cells are 10% larger than the button sprite, which gives the gap between buttons.
 		float btnwidth = elt.sourceSize.x*1.1f;
 		float btnheight =elt.sourceSize.y*1.1f;
-		float cpctwidth = btnwidth*3f;
-		float cpctheight = btnheight*2f;
+		float gridwidth = btnwidth*3f;
+		float gridheight = btnheight*2f;
 		
 		#region Submarines
 		// The count 5 is hardcoded here, in UnlockAllSubmarines and in HandleAddedToStage; it must
@@ -118,8 +118,8 @@ public class MainMenuPage : PageComponent {
 			// Column i%3 and row i/3 put items in a centred 3x2 grid. With cell width w: i=0 gives
 			// x=-w, i=2 gives x=+w, and i=3 wraps to column 0 of row 1. The sixth cell (column 2,
 			// row 1) stays empty and holds the highscore and side buttons.
-			pos.x = btnwidth*(i%3)-cpctwidth/2+btnwidth/2;
-			pos.y = -(btnheight*(i/3))+cpctheight/2-btnheight/2;
+			pos.x = btnwidth*(i%3)-gridwidth/2+btnwidth/2;
+			pos.y = -(btnheight*(i/3))+gridheight/2-btnheight/2;
 			
 			FSprite shadow = new FSprite("btnSubmarine.png");
 			shadow.SetPosition(pos + new Vector2(8f*Main.Instance.SpriteScale,-8f*Main.Instance.SpriteScale));

@@ -56,10 +56,10 @@ public class Profile
 			fbfriends.Sort(
 			(a,b) =>
 				{
-					Dictionary<string,object> key1 = a as Dictionary<string, object>;
-					Dictionary<string,object> key2 = b as Dictionary<string, object>;
-					string name1 = key1["name"] as string;
-					string name2 = key2["name"] as string;
+					Dictionary<string,object> friend1 = a as Dictionary<string, object>;
+					Dictionary<string,object> friend2 = b as Dictionary<string, object>;
+					string name1 = friend1["name"] as string;
+					string name2 = friend2["name"] as string;
 					return name1.CompareTo(name2);
 				}
 			);
@@ -174,8 +174,8 @@ public class Profile
 			Dictionary<string, object> dico = jsonobject as Dictionary<string, object>;
 			if(dico.ContainsKey("values"))
 			{
-				List<object> so = dico["values"] as List<object>;
-				foreach(object item in so)
+				List<object> values = dico["values"] as List<object>;
+				foreach(object item in values)
 				{
 					Dictionary<string, object> dico2 = item as Dictionary<string, object>;
 					if(dico2["user"] != null)
@@ -186,8 +186,8 @@ public class Profile
 						foreach(object friend in fbfriends)
 						{
 							Dictionary<string, object> fb_friend = friend as Dictionary<string, object>;
-							string name = fb_friend["id"].ToString();
-							if(name == userfbid)
+							string friendfbid = fb_friend["id"].ToString();
+							if(friendfbid == userfbid)
 							{
 								// make sure the friend exists
 								if(!friends.ContainsKey(friendemail))
@@ -224,9 +224,9 @@ public class Profile
 				List<object> msgs = dico["messages"] as List<object>;
 				foreach(object item in msgs)
 				{
-					Dictionary<string, object> item_ = item as Dictionary<string, object>;
-					if(item_ != null)
-						messagesreceived.Add(item_);
+					Dictionary<string, object> message = item as Dictionary<string, object>;
+					if(message != null)
+						messagesreceived.Add(message);
 				}
 				
 				EventManager.Instance.ReceiveMessages();
@@ -364,11 +364,11 @@ public class Profile
 						// Store userid
 						UserID = useridFromServer["userid"].ToString();
 						
-						Dictionary<string, object> profile_ = useridFromServer["value"] as Dictionary<string, object>;
-						Email = profile_["email"].ToString();
-						Username = profile_["user"].ToString();
-						Fbid = profile_["fbid"].ToString();
-						GamecenterId = profile_["gcid"].ToString();
+						Dictionary<string, object> serverprofile = useridFromServer["value"] as Dictionary<string, object>;
+						Email = serverprofile["email"].ToString();
+						Username = serverprofile["user"].ToString();
+						Fbid = serverprofile["fbid"].ToString();
+						GamecenterId = serverprofile["gcid"].ToString();
 						Save();
 						if(ongetuserid != null)
 						{
@@ -441,9 +441,9 @@ public class Profile
 					List<object> msgs = dico2.GetFieldValue<List<object>>("messages") ?? new List<object>();
 					foreach(object item in msgs)
 					{
-						Dictionary<string, object> item_ = item as Dictionary<string, object>;
-						if(item_ != null)
-							messagesreceived.Add(item_);
+						Dictionary<string, object> message = item as Dictionary<string, object>;
+						if(message != null)
+							messagesreceived.Add(message);
 					}
 				}	
 				EventManager.Instance.ReceiveMessages();
@@ -497,8 +497,8 @@ public class Profile
 			foreach(object friend in Main.Instance.Profile.FbFriends)
 			{
 				Dictionary<string, object> fb_friend = friend as Dictionary<string, object>;
-				string newname = fb_friend["id"].ToString();
-				if(newname == pid)
+				string friendid = fb_friend["id"].ToString();
+				if(friendid == pid)
 				{
 					return fb_friend["name"].ToString().Clamp(20,"...");
 				}
@@ -512,9 +512,9 @@ public class Profile
 		// pid == email
 		if(Main.Instance.Profile.Friends.ContainsKey(pid))
 		{
-			Dictionary<string, object> tmp_dico = Main.Instance.Profile.Friends[pid] as Dictionary<string, object>;
-			fbid = tmp_dico.GetFieldValue("fbid",string.Empty);
-			return tmp_dico["name"].ToString().Clamp(20,"...");
+			Dictionary<string, object> frienddico = Main.Instance.Profile.Friends[pid] as Dictionary<string, object>;
+			fbid = frienddico.GetFieldValue("fbid",string.Empty);
+			return frienddico["name"].ToString().Clamp(20,"...");
 		}
 		return pid;
 	}

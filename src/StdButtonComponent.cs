@@ -34,11 +34,11 @@ public class StdButtonComponent : MonoBehaviour
 
     public void Start()
     {
-        ISpriteContainer temp = this.gameObject.transform.parent.gameObject.GetComponent(typeof(ISpriteContainer)) as ISpriteContainer;
+        ISpriteContainer parentSpritecontainer = this.gameObject.transform.parent.gameObject.GetComponent(typeof(ISpriteContainer)) as ISpriteContainer;
 
-        if (temp != null)
+        if (parentSpritecontainer != null)
         {
-            temp.Container.AddChild(btn);
+            parentSpritecontainer.Container.AddChild(btn);
         }
 
         UpdatePosition();

@@ -26,12 +26,12 @@ public class ThrowableComponent : MonoBehaviour
         EventManager.Instance.StepLogic -= ThrowUpdate;
     }
 
-    public void Throw(Vector3 from, Vector3 to, float heigth, float time, int numbounce = 1)
+    public void Throw(Vector3 from, Vector3 to, float height, float time, int numbounce = 1)
     {
         this.numbounce = numbounce;
         this.from = from;
         this.to = to;
-        this.height = heigth;
+        this.height = height;
         // Time is per bounce: 2 s over 4 bounces makes each hop 0.5 s; numbounce 0 divides by
         // zero.
         this.time = time / numbounce;

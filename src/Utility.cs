@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-#region MyDictionaryExtenstions
+#region DictionaryExtensions
 public static class DictionaryExtensions
 {
 	public static T GetFieldValue<T>(this Dictionary<string, object> dic, string field)
