@@ -19,11 +19,11 @@ public class ConsoleCommand : FContainer, FSingleTouchableInterface, FCapturedTo
 
         overlay = new FSprite("bgblack.png");
 
-        overlay.anchorX = (0f);
-        overlay.anchorY = (0f);
-        overlay.width = (250f);
-        overlay.height = (60f);
-        overlay.alpha = (0.5f);
+        overlay.anchorX = 0f;
+        overlay.anchorY = 0f;
+        overlay.width = 250f;
+        overlay.height = 60f;
+        overlay.alpha = 0.5f;
 
 
         AddChild(overlay);

@@ -34,13 +34,13 @@ public class ConsoleLog
         }
 
 		overlay = new FSprite("bgblack.png");
-		overlay.anchorX = (0f);
-		overlay.anchorY = (0f);
+		overlay.anchorX = 0f;
+		overlay.anchorY = 0f;
 		overlay.x = -5;
 		overlay.y = -5;
-		overlay.width = (Futile.screen.width + 10f);
-		overlay.height = (Futile.screen.height + 10f);
-		overlay.alpha = (0.5f);
+		overlay.width = Futile.screen.width + 10f;
+		overlay.height = Futile.screen.height + 10f;
+		overlay.alpha = 0.5f;
         consolelogcontainer.AddChild(overlay);
 
         consoleexceptiontxt = new FPseudoHtmlText("arial", 20, string.Empty, new FTextParams(), Futile.screen.width - 20, PseudoHtmlTextAlign.Center, 0f);

@@ -51,7 +51,7 @@ public class ContinuePopup : MonoBehaviour, FSingleTouchableInterface, FCaptured
         blackoverlay.alpha = 0.1f;
         // Positions are authored for a base resolution and multiplied by SpriteScale; font sizes
         // below by FontScale.
-        blackoverlay.y = 170 * Main.Instance.SpriteScale;;
+        blackoverlay.y = 170 * Main.Instance.SpriteScale;
         popupcontainer.AddChild(blackoverlay);
 
         FSprite leftdecal = new FSprite("menudecal.png");
@@ -70,18 +70,18 @@ public class ContinuePopup : MonoBehaviour, FSingleTouchableInterface, FCaptured
         popupcontainer.AddChild(rightdecal);
 
 
-        labelscore = new FDFontLabel("LuckiestGuy", "0", 54 * Main.Instance.FontScale);;
+        labelscore = new FDFontLabel("LuckiestGuy", "0", 54 * Main.Instance.FontScale);
         labelscore.color = Color.black;
         labelscore.SetPosition(0,200 * Main.Instance.SpriteScale);
         popupcontainer.AddChild(labelscore);
 
-        FDFontLabel labelbest = new FDFontLabel("LuckiestGuy", Language.Get("BEST"), 24 * Main.Instance.FontScale);;
-        labelbest.color = (Color) ColorTools.ColorFromHexa(0x403c3f);
+        FDFontLabel labelbest = new FDFontLabel("LuckiestGuy", Language.Get("BEST"), 24 * Main.Instance.FontScale);
+        labelbest.color = ColorTools.ColorFromHexa(0x403c3f);
         labelbest.SetPosition(0 * Main.Instance.SpriteScale,160 * Main.Instance.SpriteScale);
         popupcontainer.AddChild(labelbest);
 
-		labelbestscore = new FDFontLabel("LuckiestGuy", "0", 32 * Main.Instance.FontScale);;
-        labelbestscore.color = (Color) ColorTools.ColorFromHexa(0x403c3f);
+		labelbestscore = new FDFontLabel("LuckiestGuy", "0", 32 * Main.Instance.FontScale);
+        labelbestscore.color = ColorTools.ColorFromHexa(0x403c3f);
         labelbestscore.SetPosition(0 * Main.Instance.SpriteScale,130 * Main.Instance.SpriteScale);
         popupcontainer.AddChild(labelbestscore);
 

@@ -23,7 +23,7 @@ public class CreditsPage : PopupComponent
 		btn1comp.Btn.label.color = Color.black;
 		
 		// This button has empty text, so only the logo sprite added below is visible on it.
-		GameObject btn2 = EntityFactory.CreateButtonGameObject(Popup, new Vector2(150 * Main.Instance.SpriteScale,100 * Main.Instance.SpriteScale), OnBtnTelleza, "","slicebtngrey.png","slicebtngrey.png","LuckiestGuy",Color.white,(Color)ColorTools.ColorFromHexa(0xd83c26),24,true,250,100);
+		GameObject btn2 = EntityFactory.CreateButtonGameObject(Popup, new Vector2(150 * Main.Instance.SpriteScale,100 * Main.Instance.SpriteScale), OnBtnTelleza, "","slicebtngrey.png","slicebtngrey.png","LuckiestGuy",Color.white,ColorTools.ColorFromHexa(0xd83c26),24,true,250,100);
 		StdButtonComponent btn2comp = btn2.GetComponent<StdButtonComponent>();
 		btn2comp.Btn.AddChild(new FSprite("dijikologo.png"));
 

@@ -50,7 +50,7 @@ public class Data
 				string[] fields = line.Split(separatorstsv);
 				if(fields.Length >= 2)
 				{
-					string fieldstring = fields[1].ToString();
+					string fieldstring = fields[1];
 					if(fieldstring.isNumeric())
 					{
 						if(fieldstring.Contains(",") || fieldstring.Contains("."))
@@ -128,16 +128,16 @@ public class Data
 						int intValue;
 						// Convert Numeric values to int
 						if(Int32.TryParse(tokens[p], out intValue))
-							itemData[keys[p]] = (object)intValue;
+							itemData[keys[p]] = intValue;
 						else
-							itemData[keys[p]] = (object)(tokens[p]);
+							itemData[keys[p]] = tokens[p];
 					}
 					//put this item to the "global" list
 					if(globalCsv.ContainsKey(tokens[0]))
 					{
 						Debug.Log("! Error Duplicate "+tokens[0]);
 					}
-					globalCsv[tokens[0]] = (object)itemData;
+					globalCsv[tokens[0]] = itemData;
 				}
 			}
 			ConsoleLog.Log("Successfully converted "+destFile);
@@ -165,13 +165,13 @@ public class Data
 					int intValue;
 					// Convert Numeric values to int
 					if(Int32.TryParse(tokens[p], out intValue))
-						itemData[keys[p]] = (object)intValue;
+						itemData[keys[p]] = intValue;
 					else
-						itemData[keys[p]] = (object)(tokens[p]);
+						itemData[keys[p]] = tokens[p];
 				}
 				
 				//put this item to the "global" list
-				globalList.Add((object)(itemData));
+				globalList.Add(itemData);
 			}
 			ConsoleLog.Log("Successfully converted "+destFile);
 			return globalList;

@@ -89,7 +89,7 @@ class EntityFactory
 		{
 			go = parent.CreateChild(childname);
 		}
-		var stage = go.AddComponent<FSpriteContainerComponent>();
+		go.AddComponent<FSpriteContainerComponent>();
 		// pos defaults to the origin, so callers that omit it get the world origin, not the
 		// parent's position.
 		go.transform.position = pos;

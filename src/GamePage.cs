@@ -334,7 +334,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 	
 	public void SpawnFish()
 	{
-		var go = EntityFactory.CreateEnemy(objects, "Fish",new Vector2(Futile.screen.width + 200 * Main.Instance.SpriteScale, RXRandom.Range(lowerlimit,upperlimit)));
+		EntityFactory.CreateEnemy(objects, "Fish",new Vector2(Futile.screen.width + 200 * Main.Instance.SpriteScale, RXRandom.Range(lowerlimit,upperlimit)));
 		// Each spawner reschedules itself. Every handle is kept in invokers so that removal or
 		// game over can cancel the chain; an untracked handle would keep spawning.
 		invokers.Add(EventManager.Instance.InvokeInTime(RXRandom.Range(1f, 5f), () =>
@@ -344,7 +344,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 	}
 	public void SpawnShark()
 	{
-		var go = EntityFactory.CreateEnemy(objects, "Shark",new Vector2(Futile.screen.width + 200 * Main.Instance.SpriteScale, RXRandom.Range(lowerlimit,upperlimit)));
+		EntityFactory.CreateEnemy(objects, "Shark",new Vector2(Futile.screen.width + 200 * Main.Instance.SpriteScale, RXRandom.Range(lowerlimit,upperlimit)));
 		invokers.Add(EventManager.Instance.InvokeInTime(RXRandom.Range(15f, 25f), () =>
 		                                                {
 			SpawnShark();
@@ -364,7 +364,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 	}
 	public void SpawnCoins()
 	{
-		var go = EntityFactory.CreatePattern(objects, coin_patterns.Next(),new Vector2(Futile.screen.width + 200 * Main.Instance.SpriteScale, Futile.screen.halfHeight),lowerlimit,upperlimit);
+		EntityFactory.CreatePattern(objects, coin_patterns.Next(),new Vector2(Futile.screen.width + 200 * Main.Instance.SpriteScale, Futile.screen.halfHeight),lowerlimit,upperlimit);
 		invokers.Add(EventManager.Instance.InvokeInTime(RXRandom.Range(3f, 15f), () =>
 		                                                {
 			SpawnCoins();
@@ -372,7 +372,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
 	}
 	public void SpawnConcrete()
 	{
-		var go = EntityFactory.CreatePattern(objects, concrete_patterns.Next(),new Vector2(Futile.screen.width + 200 * Main.Instance.SpriteScale, Futile.screen.halfHeight),lowerlimit,upperlimit);
+		EntityFactory.CreatePattern(objects, concrete_patterns.Next(),new Vector2(Futile.screen.width + 200 * Main.Instance.SpriteScale, Futile.screen.halfHeight),lowerlimit,upperlimit);
 		invokers.Add(EventManager.Instance.InvokeInTime(RXRandom.Range(10f, 15f), () =>
 		                                                {
 			SpawnConcrete();
@@ -386,7 +386,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
     {
         var pat = patterns.Next();
         try {
-            var go = EntityFactory.CreatePattern(objects, pat, new Vector2(Futile.screen.width + 400 * Main.Instance.SpriteScale, Futile.screen.halfHeight), lowerlimit, upperlimit);
+            EntityFactory.CreatePattern(objects, pat, new Vector2(Futile.screen.width + 400 * Main.Instance.SpriteScale, Futile.screen.halfHeight), lowerlimit, upperlimit);
         }catch(Exception)
         {
             ConsoleLog.Log("Error trying to spawn pattern: " + pat);
@@ -400,7 +400,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
     {
         var pat = enemy_patterns.Next();
         try {
-            var go = EntityFactory.CreatePattern(objects, pat, new Vector2(Futile.screen.width + 400 * Main.Instance.SpriteScale, Futile.screen.halfHeight), lowerlimit, upperlimit);
+            EntityFactory.CreatePattern(objects, pat, new Vector2(Futile.screen.width + 400 * Main.Instance.SpriteScale, Futile.screen.halfHeight), lowerlimit, upperlimit);
         } catch (Exception) {
             ConsoleLog.Log("Error trying to spawn pattern: " + pat);
         }

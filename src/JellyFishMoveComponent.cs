@@ -9,7 +9,7 @@ public class JellyFishMoveComponent : MonoBehaviour
 	protected GamePage gamepage;
 	protected bool moveleft =false;
 
-	public float jumplength = (60f);
+	public float jumplength = 60f;
 	
 	public JellyFishMoveComponent ()
 	{
@@ -19,7 +19,7 @@ public class JellyFishMoveComponent : MonoBehaviour
 	protected void Awake()
 	{
 		// Scales the hop to sprite scale; at scale 2 each hop is 120 units.
-		jumplength = (60f * Main.Instance.SpriteScale);
+		jumplength = 60f * Main.Instance.SpriteScale;
 		gamepage = Main.Instance.Gamepage.GetComponent<GamePage>();
 	}
 

@@ -14,7 +14,7 @@ public class LoadingScreen:FSingleTouchableInterface,FCapturedTouchableInterface
 
 	public LoadingScreen()
 	{
-		loadinglabel = new FDFontLabel("LuckiestGuy",Language.Get("Loading")+"...",(float)(42*Main.Instance.FontScale));
+		loadinglabel = new FDFontLabel("LuckiestGuy",Language.Get("Loading")+"...",42*Main.Instance.FontScale);
 		loadinglabel.x = Futile.screen.halfWidth;
 		loadinglabel.y = Futile.screen.halfHeight;
 

@@ -51,8 +51,8 @@ public class ScoreTextComponent : MonoBehaviour, ISpriteContainer
 	{
 		label = new FDFontLabel ("VAGRoundedBT", score, 32*Main.Instance.SpriteScale);
 		label.color = Color.white;
-		label.anchorX = (0.5f);
-		label.anchorY = (0.0f);
+		label.anchorX = 0.5f;
+		label.anchorY = 0.0f;
 		// Starts at y + z but Update uses y alone, so for nonzero z the label jumps on the first
 		// frame.
 		container.SetPosition(gameObject.transform.position.x, gameObject.transform.position.y + gameObject.transform.position.z);
