@@ -49,7 +49,7 @@ public class ThrowableComponent : MonoBehaviour
 
         float t = Mathf.Clamp01(current_time/time);
         // Sine over t in 0..1 rises from 0 to 1 and back, one arc per bounce.
-        float h = Mathf.Sin(t * 3.1415927f);
+        float h = Mathf.Sin(t * Mathf.PI);
 
         // Horizontal progress spans all bounces: with 2 bounces at mid-second-hop, (1 + 0.5) / 2 =
         // 0.75 of the way.

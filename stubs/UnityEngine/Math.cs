@@ -145,6 +145,7 @@ namespace UnityEngine {
     }
 
     public static class Mathf {
+        public const float PI = (float)System.Math.PI;
         public const float Rad2Deg = (float)(180 / System.Math.PI);
 
         public static float Sqrt(float f) { return (float)System.Math.Sqrt(f); }
