@@ -173,10 +173,9 @@ public class FSpriteComponent : MonoBehaviour, ISpriteContainer
     private void UpdateHeight(float h)
     {
         this.sprite.y = this.height + h;
-        }
+    }
 
-        private
-     void Update()
+    private void Update()
     {
         // Higher objects get a smaller sortZ, e.g. y 10, z 0 gives -10 and y 20 gives -20.
         this.container.sortZ = -this.gameObject.transform.position.y - this.gameObject.transform.position.z;

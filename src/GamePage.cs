@@ -702,7 +702,7 @@ public class GamePage : PageComponent, FMultiTouchableInterface
                 if(touch.phase == TouchPhase.Ended)
 					fired = false;
 				else
-				FireBomb();
+					FireBomb();
 			}
 		}
 		
