@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, driven in a booted game (reflection steers its state).</summary>
+/// <summary>The game's rules for runs, locks and message boxes, driven in a booted game (reflection steers its state).</summary>
 public class GameRuleTests {
     const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     const string Iap = "com.example.subrunner.";

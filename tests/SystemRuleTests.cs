@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>The rules the jobs rest on: data parsing, utilities, events, console, log, profile, web.</summary>
+/// <summary>The rules under the game: data parsing, utilities, events, console, log, profile, web.</summary>
 public class SystemRuleTests {
     static string Printed(Action a) {
         TextWriter previous = System.Console.Out;

@@ -7,8 +7,8 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Jobs 1 and 8 to 16 of shared/jobs.md, one short test each, through the Player's commands.</summary>
-public class MenuJobTests {
+/// <summary>The menus, options, languages, credits, console, log, kept state and server, through the Player's commands.</summary>
+public class MenuTests {
     const string Iap = "com.example.subrunner.";
     const string ConsoleLogOn = "{\"ints\":{\"consolelog\":1},\"floats\":{},\"strings\":{}}";
 

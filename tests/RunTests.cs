@@ -5,11 +5,11 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Jobs 2 to 7 (shared/jobs.md): a run, coins, hits and death, continue, game over, pause, through
+/// A run, coins, hits and death, continue, game over and pause, through
 /// the Player's commands. Contacts are made certain by placing the game's own patterns on the
 /// submarine (EntityFactory.CreatePattern) after the random spawns are cancelled.
 /// </summary>
-public class RunJobTests {
+public class RunTests {
     const string Sub = "sprite Sub01.png at (150, ";
 
     static object Page(World w) {
