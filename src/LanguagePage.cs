@@ -74,7 +74,7 @@ public class LanguagePage : PageComponent {
         foreach (string language in Language.GetLanguages()) {
             // Copied for the closure so each button's handler keeps its own code.
             string curlang = language;
-            string lang = language;
+            string lang;
             // On a missing key TryGetValue sets lang to null, so the button gets a null label
             // rather than the code.
             languages.TryGetValue(language, out lang);
