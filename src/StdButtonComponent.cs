@@ -34,11 +34,11 @@ public class StdButtonComponent : MonoBehaviour
 
     public void Start()
     {
-        ISpriteContainer parentSpritecontainer = this.gameObject.transform.parent.gameObject.GetComponent(typeof(ISpriteContainer)) as ISpriteContainer;
+        FContainer parentcontainer = this.gameObject.transform.parent.gameObject.GetSpriteContainer();
 
-        if (parentSpritecontainer != null)
+        if (parentcontainer != null)
         {
-            parentSpritecontainer.Container.AddChild(btn);
+            parentcontainer.AddChild(btn);
         }
 
         UpdatePosition();
